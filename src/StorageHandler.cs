@@ -5,7 +5,7 @@ using System.IO;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;
-using ScreenManager;
+using static GameStateManagement.ScreenManager;
 using Microsoft.Xna.Framework.GamerServices;
 
 #endregion
