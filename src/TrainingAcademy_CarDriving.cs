@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Storage;
 using GameStateManagement;
 using System.IO;
 using System.Xml.Serialization;
-using Kapture.Classes;
 
 
 namespace GameStateManagement
