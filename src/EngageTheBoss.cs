@@ -539,7 +539,7 @@ namespace GameStateManagement
         void getOzGrenadeThrowPositions()
         {
             activateGrAtPositions.Clear();
-            if (ScreenManager.MissionLevel.Equals(Level.Novice))
+            if (ScreenManager.MissionLevel.Equals(ScreenManager.MissionLevels.Easy))
             {
                 // Each mark is drawn from its own band. Random.Next excludes the upper bound, so
                 // the bands never overlap and the list stays sorted.
@@ -550,7 +550,7 @@ namespace GameStateManagement
                 activateGrAtPositions.Add(new Random().Next(32, 35));
             }
 
-            else if (ScreenManager.MissionLevel.Equals(Level.Intermediate))
+            else if (ScreenManager.MissionLevel.Equals(ScreenManager.MissionLevels.Medium))
             {
                 activateGrAtPositions.Add(new Random().Next(1, 7));
                 activateGrAtPositions.Add(new Random().Next(7, 14));
@@ -559,7 +559,7 @@ namespace GameStateManagement
                 activateGrAtPositions.Add(new Random().Next(30, 35));
             }
 
-            else if (ScreenManager.MissionLevel.Equals(Level.Advanced))
+            else if (ScreenManager.MissionLevel.Equals(ScreenManager.MissionLevels.Hard))
             {
                 activateGrAtPositions.Add(new Random().Next(1, 6));
                 activateGrAtPositions.Add(new Random().Next(6, 12));

@@ -618,7 +618,7 @@ namespace GameStateManagement
             ScreenManager.LeaderMissionStats.TotalGrenadeCount = ScreenManager.GrenadeCount;
             ScreenManager.LeaderMissionStats.TotalBulletCount = ScreenManager.BulletCount;
             ScreenManager.LeaderMissionStats.TotalPoints = ScreenManager.PointsEarned;
-            ScreenManager.LeaderMissionStats.StageLevel = (int)ScreenManager.Stage.Trader_Jose;
+            ScreenManager.LeaderMissionStats.StageLevel = 6;
 
             // The medal needs at least 3 grenades bought on this single visit; earlier grenades in
             // GrenadeCount do not count.

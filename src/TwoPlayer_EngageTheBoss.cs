@@ -340,16 +340,16 @@ namespace GameStateManagement
 
             Terror_BulletFiringSpeed = new Vector2(850f, 850f) + this.ScreenManager.AdditionalTerrorBoost;
 
-            explosion = new ExplosionParticleSystem(ScreenManager.Game, (int)CommonVariables.DrawOrder.Explosions);
+            explosion = new ExplosionParticleSystem(ScreenManager.Game, 1);
             ScreenManager.Game.Components.Add(explosion);
 
-            smoke = new ExplosionSmokeParticleSystem(ScreenManager.Game, (int)CommonVariables.DrawOrder.Smoke);
+            smoke = new ExplosionSmokeParticleSystem(ScreenManager.Game, 2);
             ScreenManager.Game.Components.Add(smoke);
 
-            smokeAfterGunFiring = new ExplosionSmokeParticleSystemForGunNozzle(ScreenManager.Game, (int)CommonVariables.DrawOrder.Smoke);
+            smokeAfterGunFiring = new ExplosionSmokeParticleSystemForGunNozzle(ScreenManager.Game, 2);
             ScreenManager.Game.Components.Add(smokeAfterGunFiring);
 
-            fadeOffEffect = new ExplosionSmokeParticleSystemForFadeOff(ScreenManager.Game, (int)CommonVariables.DrawOrder.Smoke, "SmokeForFadeOff");
+            fadeOffEffect = new ExplosionSmokeParticleSystemForFadeOff(ScreenManager.Game, 2, "SmokeForFadeOff");
             ScreenManager.Game.Components.Add(fadeOffEffect);
 
             // The odd one of an odd total goes to agent one. For example, 7 grenades give agent
@@ -688,7 +688,7 @@ namespace GameStateManagement
         {
             activateGrAtPositions.Clear();
 
-            if (ScreenManager.MissionLevel.Equals(GameMissionLevel.Rookie))
+            if (ScreenManager.MissionLevel.Equals(ScreenManager.MissionLevels.Easy))
             {
                 // Random.Next excludes its upper bound, so each range ends where the next one
                 // starts and the picks come out in ascending order. For example, the first two
@@ -701,7 +701,7 @@ namespace GameStateManagement
                 activateGrAtPositions.Add(new Random().Next(24, 32));
                 activateGrAtPositions.Add(new Random().Next(32, 35));
             }
-            else if (ScreenManager.MissionLevel.Equals(GameMissionLevel.Normal))
+            else if (ScreenManager.MissionLevel.Equals(ScreenManager.MissionLevels.Medium))
             {
                 activateGrAtPositions.Add(new Random().Next(1, 7));
                 activateGrAtPositions.Add(new Random().Next(7, 14));
@@ -710,7 +710,7 @@ namespace GameStateManagement
                 activateGrAtPositions.Add(new Random().Next(30, 35));
 
             }
-            else if (ScreenManager.MissionLevel.Equals(GameMissionLevel.Hard))
+            else if (ScreenManager.MissionLevel.Equals(ScreenManager.MissionLevels.Hard))
             {
                 activateGrAtPositions.Add(new Random().Next(1, 6));
                 activateGrAtPositions.Add(new Random().Next(6, 12));
@@ -2327,7 +2327,7 @@ namespace GameStateManagement
             ScreenManager.LeaderMissionStats.TotalGrenadeCount = ScreenManager.GrenadeCount;
             ScreenManager.LeaderMissionStats.TotalBulletCount = ScreenManager.BulletCount;
             ScreenManager.LeaderMissionStats.TotalPoints = ScreenManager.PointsEarned;
-            ScreenManager.LeaderMissionStats.StageLevel = (int)PostMissionChapter.Chapter4_2Player;
+            ScreenManager.LeaderMissionStats.StageLevel = 9;
 
             ScreenManager.TellAFriendThisMessage = "We 'ROCK' at Kapture. Just completed 2 player 'Engage the Boss'. We are going in for the final kill now.";      
 
