@@ -23,7 +23,9 @@ namespace GameStateManagement
 			// Fixed 1024x576 back buffer, a 16:9 ratio.
 			graphics.PreferredBackBufferWidth = 1024;
 			graphics.PreferredBackBufferHeight = 576;
-			graphics.PreferMultiSampling = true;
+			// No multisampling: Mesa's software GL under Xvfb has no multisampled visual, and
+			// MonoGame fails to create the device instead of falling back as XNA did.
+			graphics.PreferMultiSampling = false;
 
 			screenManager = new ScreenManager(this);
 			screenManager.Game = this;
