@@ -949,10 +949,10 @@ namespace GameStateManagement
                         // Allow both the agents to freely move around and prevent the screen from being shifted
                         // only if the agent going to cross the threshold should be infront of the other agent
                         if ((((Agent_One.Position.X >= Agent_Two.Position.X) &&
-                            goNoGoDecision(new Vector2(Agent_One.Position.X + positionVector.X, Agent_One.Position.Y), agentOneAngle, gameTime) &&
+                            goNoGoDecision(new Vector2(Agent_One.Position.X + positionVector.X, Agent_One.Position.Y), agentOneAngle, true, gameTime) &&
                             (Agent_Two.Position.X > Scroll_MinThreshold))
                             || ((Agent_Two.Position.X > Agent_One.Position.X) &&
-                            goNoGoDecision(new Vector2(Agent_Two.Position.X + positionVector.X, Agent_Two.Position.Y), agentTwoAngle, gameTime) &&
+                            goNoGoDecision(new Vector2(Agent_Two.Position.X + positionVector.X, Agent_Two.Position.Y), agentTwoAngle, false, gameTime) &&
                             (Agent_One.Position.X > Scroll_MinThreshold))))
                         {
                             BackgroundDesertScene1.Position += new Vector2(positionVector.X, 0);
@@ -1050,7 +1050,7 @@ namespace GameStateManagement
                     positionVector = agentMoveSpeed * agentMoveDirection;
 
                     // Update the sprite position
-                    if (goNoGoDecision(Agent_One.Position - positionVector, agentOneAngle, gameTime))
+                    if (goNoGoDecision(Agent_One.Position - positionVector, agentOneAngle, true, gameTime))
                     {
                         Agent_One.Position -= positionVector;
 
@@ -1084,7 +1084,7 @@ namespace GameStateManagement
 
                     // Aiming alone can be refused too, because the rotated outline may overlap the
                     // sandbags or the other agent at the agent's current spot.
-                    if (!goNoGoDecision(new Vector2(Agent_One.Position.X + positionVector.X, Agent_One.Position.Y + positionVector.Y), agentOneAngle, gameTime))
+                    if (!goNoGoDecision(new Vector2(Agent_One.Position.X + positionVector.X, Agent_One.Position.Y + positionVector.Y), agentOneAngle, true, gameTime))
                     {
                         agentOneAngle = previousSpriteAngle;
                     }
@@ -1106,7 +1106,7 @@ namespace GameStateManagement
                     positionVector = agentMoveSpeed * agentMoveDirection;
 
                     // Update the sprite position
-                    if (goNoGoDecision(Agent_Two.Position - positionVector, agentTwoAngle, gameTime))
+                    if (goNoGoDecision(Agent_Two.Position - positionVector, agentTwoAngle, false, gameTime))
                     {
                         Agent_Two.Position -= positionVector;
 
@@ -1137,7 +1137,7 @@ namespace GameStateManagement
                     agentTwoAngle = (float)Math.Atan2(-(double)player2GamePadState.ThumbSticks.Right.Y,
                                             (double)player2GamePadState.ThumbSticks.Right.X);
 
-                    if (!goNoGoDecision(new Vector2(Agent_Two.Position.X + positionVector.X, Agent_Two.Position.Y + positionVector.Y), agentTwoAngle, gameTime))
+                    if (!goNoGoDecision(new Vector2(Agent_Two.Position.X + positionVector.X, Agent_Two.Position.Y + positionVector.Y), agentTwoAngle, false, gameTime))
                     {
                         agentTwoAngle = previousSpriteAngle;
                     }
@@ -1463,7 +1463,7 @@ namespace GameStateManagement
         /// with the sandbags or the other agent
         /// </summary>
         /// <returns>False if the agent would collide, else true</returns>
-        bool goNoGoDecision(Vector2 newPosition, float agentAngle, GameTime theGameTime)
+        bool goNoGoDecision(Vector2 newPosition, float agentAngle, bool agentOneProbed, GameTime theGameTime)
         {
             // The proposed position and angle are tested against the sandbags and against the
             // other agent. The other agent's rectangle and transform are from the previous frame's
@@ -1493,7 +1493,7 @@ namespace GameStateManagement
             // Check if agent1 is preventing agent2 from crossing the threshold
             // and vice versa
 
-            if ((agentAngle.Equals(agentOneAngle)) && (tempSandbagRectangle.Intersects(AgentTwoRectangle)))
+            if (agentOneProbed && (tempSandbagRectangle.Intersects(AgentTwoRectangle)))
             {
                 // Both sides use the AlterEgo texture data, so both agents collide with the same
                 // outline.
@@ -1504,7 +1504,7 @@ namespace GameStateManagement
                     answer = false;
                 }
             }
-            else if ((agentAngle.Equals(agentTwoAngle)) && (tempSandbagRectangle.Intersects(AgentOneRectangle)))
+            else if (!agentOneProbed && (tempSandbagRectangle.Intersects(AgentOneRectangle)))
             {
                 if (HelperClass.IntersectPixels(sandbagFrom, Agent_Two.mSpriteTexture.Width,
                 Agent_Two.mSpriteTexture.Height, agentOneTextureData,

@@ -791,11 +791,11 @@ namespace GameStateManagement
                             // than ||, so each half is one agent-leads case.
                             if (Agent_One.Position.X >= Agent_Two.Position.X &&
                                 goNoGoDecision(new Vector2(Agent_One.Position.X + positionVector.X,
-                                                            Agent_One.Position.Y), agentOneAngle, gameTime) &&
+                                                            Agent_One.Position.Y), agentOneAngle, true, gameTime) &&
                                 Agent_Two.Position.X > Scroll_MinThreshold ||
                                 Agent_Two.Position.X > Agent_One.Position.X &&
                                 goNoGoDecision(new Vector2(Agent_Two.Position.X + positionVector.X,
-                                                            Agent_Two.Position.Y), agentTwoAngle, gameTime) &&
+                                                            Agent_Two.Position.Y), agentTwoAngle, false, gameTime) &&
                                 Agent_One.Position.X > Scroll_MinThreshold)
                             {
                                 // Every world object shifts by the same negative X so the scene
@@ -903,7 +903,7 @@ namespace GameStateManagement
 
                         positionVector = agentMoveSpeed * agentMoveDirection;
 
-                        if (goNoGoDecision(Agent_One.Position - positionVector, agentOneAngle, gameTime))
+                        if (goNoGoDecision(Agent_One.Position - positionVector, agentOneAngle, true, gameTime))
                         {
                             Agent_One.Position = Agent_One.Position - positionVector;
                             // X may go 50 px left of the title-safe area (agentXClampValue), up to
@@ -932,7 +932,7 @@ namespace GameStateManagement
 
                         if (!goNoGoDecision(new Vector2(Agent_One.Position.X + positionVector.X,
                                                         Agent_One.Position.Y + positionVector.Y),
-                                            agentOneAngle, gameTime))
+                                            agentOneAngle, true, gameTime))
                         {
                             agentOneAngle = tmpAgentOneAngle;
                         }
@@ -955,7 +955,7 @@ namespace GameStateManagement
 
                         positionVector = agentMoveSpeed * agentMoveDirection;
 
-                        if (goNoGoDecision(Agent_Two.Position - positionVector, agentTwoAngle, gameTime))
+                        if (goNoGoDecision(Agent_Two.Position - positionVector, agentTwoAngle, false, gameTime))
                         {
                             Agent_Two.Position = Agent_Two.Position - positionVector;
                             Agent_Two.Position.X = MathHelper.Clamp(Agent_Two.Position.X, agentXClampValue, vp.Width);
@@ -980,7 +980,7 @@ namespace GameStateManagement
 
                         if (!goNoGoDecision(new Vector2(Agent_Two.Position.X + positionVector.X,
                                                         Agent_Two.Position.Y + positionVector.Y),
-                                            agentTwoAngle, gameTime))
+                                            agentTwoAngle, false, gameTime))
                         {
                             agentTwoAngle = tmpAgentTwoAngle;
                         }
@@ -1631,7 +1631,7 @@ namespace GameStateManagement
         /// probe's pixels overlap the sandbags or the other agent. A bounding-rectangle test runs
         /// first, so the per-pixel test only runs when the rectangles already overlap.
         /// </summary>
-        private bool goNoGoDecision(Vector2 newPosition, float agentAngle, GameTime theGameTime)
+        private bool goNoGoDecision(Vector2 newPosition, float agentAngle, bool agentOneProbed, GameTime theGameTime)
         {
             // Assign true by default so ensuing code does not have to do it at all the branching points
             bool decisionFinal = true;
@@ -1665,11 +1665,9 @@ namespace GameStateManagement
                 }
             }
 
-            // The angle passed in tells which agent is probed. If it equals agentOneAngle, the
-            // probe is tested against agent two. Otherwise, if it equals agentTwoAngle, it is
-            // tested against agent one. When both agents hold the same angle, only the first
-            // branch runs.
-            if ((agentAngle == agentOneAngle) && (newAgentRectangle.Intersects(AgentTwoRectangle)))
+            // The caller tells which agent is probed: agent one's probe is tested against agent
+            // two, and agent two's against agent one.
+            if (agentOneProbed && (newAgentRectangle.Intersects(AgentTwoRectangle)))
             {
                 // Check for pixel content intersection with agent 2
                 if (HelperClass.IntersectPixels(newAgentTransform,
@@ -1685,7 +1683,7 @@ namespace GameStateManagement
                 }
             }
             else
-                if ((agentAngle == agentTwoAngle) && (newAgentRectangle.Intersects(AgentOneRectangle)))
+                if (!agentOneProbed && (newAgentRectangle.Intersects(AgentOneRectangle)))
                 {
                     // Check for pixel content intersection with agent 1
                     if (HelperClass.IntersectPixels(newAgentTransform,
