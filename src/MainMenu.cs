@@ -723,10 +723,10 @@ namespace GameStateManagement
                                     FetchHallOfFameData();
                                     loadingHOF = false;
                                 }
-                                // Returns before the input state is saved below, so
-                                // previousKeyboardState and player1PreviousGamePadState keep older
-                                // values while on this path. The next edge check on leaving it
-                                // compares against those.
+                                // Returns before the end of Update, so the input state is saved
+                                // here too: the push that brought the menu here counts only once.
+                                previousKeyboardState = newKeyBoardState;
+                                player1PreviousGamePadState = player1GamePadState;
                                 return;
                                 #endregion
                             }

@@ -20,7 +20,8 @@ namespace Microsoft.Xna.Framework.GamerServices
     #region Guide
 
     /// <summary>
-    /// The Guide's calls. Every one completes at once, so the Guide is never left open.
+    /// The Guide's calls. Each completes at once; after a sign-in, marketplace or message call the
+    /// Guide stays visible, taking the pads' input, until every pad is let go (KeyboardGamePads).
     /// </summary>
     public static class Guide
     {
@@ -38,28 +39,32 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// Always false: no Guide screen ever stays open.
+        /// True from a sign-in, marketplace or message call until the pads are all let go.
         /// </summary>
-        public static bool IsVisible
-        {
-            get { return false; }
-        }
+        public static bool IsVisible { get; internal set; }
 
         /// <summary>
-        /// Signs in local gamers, one per pane, each on the lowest-numbered connected controller
-        /// that has nobody signed in. Local gamers count as signed in to Live, so onlineOnly
-        /// changes nothing.
+        /// Signs in local gamers, one per pane: first a connected controller with nobody signed
+        /// in that holds a button (the player who asked), then the lowest-numbered free ones.
+        /// Local gamers count as signed in to Live, so onlineOnly changes nothing.
         /// </summary>
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {
-            for (PlayerIndex index = PlayerIndex.One; index <= PlayerIndex.Four && paneCount > 0; index++)
+            for (int pass = 0; pass < 2; pass++)
             {
-                if (GamePad.GetState(index).IsConnected && Gamer.SignedInGamers[index] == null)
+                for (PlayerIndex index = PlayerIndex.One; index <= PlayerIndex.Four && paneCount > 0; index++)
                 {
-                    Gamer.SignedInGamers.SignIn(index);
-                    paneCount--;
+                    GamePadState state = GamePad.GetState(index);
+                    if (state.IsConnected && Gamer.SignedInGamers[index] == null &&
+                        (pass == 1 || state.Buttons != new GamePadButtons(0)))
+                    {
+                        Gamer.SignedInGamers.SignIn(index);
+                        paneCount--;
+                    }
                 }
             }
+
+            IsVisible = true;
         }
 
         /// <summary>
@@ -90,6 +95,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static void ShowMarketplace(PlayerIndex player)
         {
             Console.WriteLine("Marketplace for " + player + ": nothing bought, the game stays a trial.");
+            IsVisible = true;
         }
 
         /// <summary>
@@ -98,6 +104,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static void ShowComposeMessage(PlayerIndex player, string text, IEnumerable<Gamer> recipients)
         {
             Console.WriteLine("Message from " + player + ": " + text);
+            IsVisible = true;
         }
     }
 

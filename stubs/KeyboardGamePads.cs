@@ -1,7 +1,8 @@
 // Stand-in for the Xbox 360 controllers of players one and two, on a machine that has none: two
 // virtual game controllers made with SDL's virtual joystick, in the SDL library MonoGame loads,
 // so that GamePad.GetState reports them as PlayerIndex.One and Two; each frame they are fed from
-// the keyboard (or from a test's SetState). None of these keys is one the game reads itself.
+// the keyboard (or from a test's SetState), and read as released while the Guide is visible.
+// None of these keys is one the game reads itself.
 //
 //                  Player one                       Player two
 //   Left stick     E S D F  (up left down right)    P L ; '  (up left down right)
@@ -160,25 +161,45 @@ namespace Microsoft.Xna.Framework.Input
                 Attach();
 
             KeyboardState keyboard = Keyboard.GetState();
+            Buttons[] buttons = new Buttons[joysticks.Length];
+            Vector2[] leftStick = new Vector2[joysticks.Length];
+            Vector2[] rightStick = new Vector2[joysticks.Length];
+            bool anyHeld = false;
 
             for (int i = 0; i < joysticks.Length; i++)
             {
                 if (isSet[i])
                 {
-                    Send(joysticks[i], setButtons[i], setLeftStick[i], setRightStick[i]);
+                    buttons[i] = setButtons[i];
+                    leftStick[i] = setLeftStick[i];
+                    rightStick[i] = setRightStick[i];
                 }
                 else
                 {
-                    Buttons buttons = 0;
                     foreach ((Keys key, Buttons button) in ButtonKeys[i])
                     {
                         if (keyboard.IsKeyDown(key))
-                            buttons |= button;
+                            buttons[i] |= button;
                     }
 
-                    Keys[] keys = StickKeys[i];
-                    Send(joysticks[i], buttons, Stick(keyboard, keys, 0), Stick(keyboard, keys, 4));
+                    leftStick[i] = Stick(keyboard, StickKeys[i], 0);
+                    rightStick[i] = Stick(keyboard, StickKeys[i], 4);
                 }
+
+                anyHeld |= buttons[i] != 0 || leftStick[i] != Vector2.Zero || rightStick[i] != Vector2.Zero;
+            }
+
+            // While the Guide is visible it takes the input, so the pads read as released; it
+            // closes once everything is let go.
+            if (GamerServices.Guide.IsVisible && !anyHeld)
+                GamerServices.Guide.IsVisible = false;
+
+            for (int i = 0; i < joysticks.Length; i++)
+            {
+                if (GamerServices.Guide.IsVisible)
+                    Send(joysticks[i], 0, Vector2.Zero, Vector2.Zero);
+                else
+                    Send(joysticks[i], buttons[i], leftStick[i], rightStick[i]);
             }
 
             // Applies the new values now rather than at the next event poll.
