@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -61,6 +62,56 @@ namespace GameStateManagement.Tests
         /// The screens on the stack just after the game started.
         /// </summary>
         public Type[] StartScreens { get; private set; }
+
+        /// <summary>
+        /// Puts the game where a player starts a job: pads let go, nobody signed in, the trial,
+        /// no storage device chosen and an empty storage folder, and the main menu opened as the
+        /// intro opens it.
+        /// </summary>
+        public void StartAtMainMenu()
+        {
+            KeyboardGamePads.ClearState(PlayerIndex.One);
+            KeyboardGamePads.ClearState(PlayerIndex.Two);
+            Run(() =>
+            {
+                Gamer.SignedInGamers.SignOut(PlayerIndex.One);
+                Gamer.SignedInGamers.SignOut(PlayerIndex.Two);
+                Guide.IsVisible = false;
+                Guide.SimulateTrialMode = true;
+                Environment.SetEnvironmentVariable("GSM_STORAGE_ROOT",
+                    System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gsm-tests-" + Guid.NewGuid()));
+                ScreenManager.StorageDisk = null;
+                LoadingScreen.Load(ScreenManager, false, new MainMenu());
+            });
+            StepUntil(() => ScreenManager.GetScreens().Length == 1 && ScreenManager.GetScreens()[0] is MainMenu);
+            Step(2);
+        }
+
+        /// <summary>
+        /// Holds the buttons and the left stick on the pad for the given frames, then lets go for
+        /// one frame.
+        /// </summary>
+        public void Hold(PlayerIndex player, Buttons buttons, Vector2 leftStick, int frames)
+        {
+            KeyboardGamePads.SetState(player, buttons, leftStick, Vector2.Zero);
+            Step(frames);
+            KeyboardGamePads.SetState(player, 0, Vector2.Zero, Vector2.Zero);
+            Step(1);
+            KeyboardGamePads.ClearState(player);
+        }
+
+        /// <summary>
+        /// The screen on top of the stack.
+        /// </summary>
+        public GameScreen Top
+        {
+            get
+            {
+                GameScreen top = null;
+                Run(() => top = ScreenManager.GetScreens().Last());
+                return top;
+            }
+        }
 
         /// <summary>
         /// Holds the buttons down on the pad for one frame, then lets them go for another.
