@@ -302,7 +302,7 @@ namespace GameStateManagement.Tests
                 game.StepUntil(() => Get<List<Fireball>>(assignment, "shipBullets").Any(b => b.Visible), 60);
 
                 // The fifth facility down ends it.
-                Write(assignment, "facilitiesHit", 5);
+                game.Run(() => Set(assignment, "facilitiesHit", 5));
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 300);
                 game.Run(() => Assert.Equal(ScreenManager.TraineePhase.MissileTraining, game.ScreenManager.AgentTrainingStage));
 
@@ -501,11 +501,6 @@ namespace GameStateManagement.Tests
             T value = default(T);
             game.Run(() => value = Get<T>(screen, field));
             return value;
-        }
-
-        void Write(object screen, string field, object value)
-        {
-            game.Run(() => Set(screen, field, value));
         }
 
         static T Get<T>(object screen, string field)
