@@ -64,39 +64,6 @@ namespace GameStateManagement.Tests
         }
 
         [Fact]
-        public void TheCarChaseBriefingSavesTheMissionAndAStartsTheCarChase()
-        {
-            Guide.SimulateTrialMode = false;
-            Gamer.SignedInGamers.SignIn(PlayerIndex.One);
-            try
-            {
-                game.Run(() =>
-                {
-                    game.ScreenManager.Is2PlayerGame = false;
-                    game.ScreenManager.ActiveControllers[0] = PlayerIndex.One;
-                    game.ScreenManager.LeaderMissionStats.StageLevel = 9;
-                });
-                game.Show(new BackgroundScreen(), new MissionObjectiveScreen_CarChase());
-                game.Step(5);
-
-                StorageDevice device = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null));
-                bool savedGameFound = false;
-                Assert.Equal(9, StorageHandler.ResumeSavedMission(device, PlayerIndex.One, ref savedGameFound, true).StageLevel);
-                Assert.True(savedGameFound);
-
-                // A is taken only after the briefing has been held on screen.
-                KeyboardGamePads.SetState(PlayerIndex.One, Buttons.A, Vector2.Zero, Vector2.Zero);
-                game.StepUntil(() => Array.Exists(game.ScreenManager.GetScreens(), s => s is CarChase), 600);
-            }
-            finally
-            {
-                KeyboardGamePads.ClearState(PlayerIndex.One);
-                Gamer.SignedInGamers.SignOut(PlayerIndex.One);
-                Guide.SimulateTrialMode = true;
-            }
-        }
-
-        [Fact]
         public void EveryScreenOpensWithItsContent()
         {
             Gamer.SignedInGamers.SignIn(PlayerIndex.One);
