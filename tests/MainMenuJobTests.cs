@@ -207,14 +207,12 @@ namespace GameStateManagement.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                // A mission aborted from its pause menu books the abort and writes the hall of fame.
-                game.Run(() =>
-                {
-                    Gamer.SignedInGamers.SignIn(PlayerIndex.One);
-                    game.ScreenManager.Is2PlayerGame = false;
-                    game.ScreenManager.ActiveControllers[0] = PlayerIndex.One;
-                    game.ScreenManager.StorageDisk = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null));
-                });
+                // Enrolled on page 3, the player's profile is read from the empty storage device; a
+                // mission aborted from its pause menu books the abort and writes the hall of fame.
+                game.Run(() => Gamer.SignedInGamers.SignIn(PlayerIndex.One));
+                NextPage(2);
+                game.Press(PlayerIndex.One, Buttons.A);
+                game.StepUntil(() => game.ScreenManager.StorageDisk != null);
                 game.Show(new BackgroundScreen(), new GameplayScreen_Simple());
                 game.Step(3);
                 game.Press(PlayerIndex.One, Buttons.Start);
