@@ -24,6 +24,8 @@ namespace GameStateManagement.Tests
         static readonly FieldInfo PlatformField = typeof(Game)
             .GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance);
 
+        const BindingFlags AnyField = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
         readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         readonly Thread thread;
 
@@ -114,6 +116,44 @@ namespace GameStateManagement.Tests
         }
 
         /// <summary>
+        /// Pulls player one's left stick down, one push a page, as a player turns the main menu.
+        /// </summary>
+        public void NextPage(int pages)
+        {
+            for (int i = 0; i < pages; i++)
+                Hold(PlayerIndex.One, 0, new Vector2(0, -1), 3);
+        }
+
+        /// <summary>
+        /// A field of an object, private ones too, or a dotted path through fields
+        /// ("Agent_One.Position.X"); for code on the game's thread.
+        /// </summary>
+        public static T Field<T>(object owner, string path)
+        {
+            foreach (string name in path.Split('.'))
+                owner = owner.GetType().GetField(name, AnyField).GetValue(owner);
+            return (T)owner;
+        }
+
+        /// <summary>
+        /// Sets a field of an object, private ones too; for code on the game's thread.
+        /// </summary>
+        public static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, AnyField).SetValue(owner, value);
+        }
+
+        /// <summary>
+        /// Field, read on the game's thread from a test.
+        /// </summary>
+        public T Read<T>(object owner, string path)
+        {
+            T value = default(T);
+            Run(() => value = Field<T>(owner, path));
+            return value;
+        }
+
+        /// <summary>
         /// Holds the buttons down on the pad for one frame, then lets them go for another.
         /// </summary>
         public void Press(PlayerIndex player, Buttons buttons)
@@ -127,6 +167,7 @@ namespace GameStateManagement.Tests
 
         /// <summary>
         /// Runs the action on the game's thread and waits for it; its exception is rethrown here.
+        /// Not from code already on that thread (a StepUntil condition): that waits for ever.
         /// </summary>
         public void Run(Action action)
         {

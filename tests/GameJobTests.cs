@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -64,41 +65,36 @@ namespace GameStateManagement.Tests
         }
 
         [Fact]
-        public void EveryScreenOpensWithItsContent()
+        public void TheGrenadeAndActiveWarfareAssignmentsOpenFromTheTrainingSheetWithTheirContent()
         {
-            Gamer.SignedInGamers.SignIn(PlayerIndex.One);
-            Gamer.SignedInGamers.SignIn(PlayerIndex.Two);
+            // The job tests open every other screen; these two follow the assignment before them.
+            (ScreenManager.TraineePhase Passed, Type Next)[] assignments =
+            {
+                (ScreenManager.TraineePhase.SharpShooter, typeof(TrainingAcademy_GrenadeTraining)),
+                (ScreenManager.TraineePhase.GrenadeTraining, typeof(TrainingAcademy_ActiveWarfare)),
+            };
             try
             {
-                Func<GameScreen>[] screens =
+                foreach ((ScreenManager.TraineePhase passed, Type next) in assignments)
                 {
-                    () => new MainMenu(), () => new MissionLevel(), () => new TrainingAcademy(),
-                    () => new TrainingAcademy_FiringMissiles(), () => new TrainingAcademy_SharpShooter(),
-                    () => new TrainingAcademy_GrenadeTraining(), () => new TrainingAcademy_ActiveWarfare(),
-                    () => new TrainingAcademy_CarDriving(), () => new PauseMenu_TrainingAcademy(),
-                    () => new MissionObjectiveScreen_GP1(), () => new GameplayScreen_Simple(),
-                    () => new MissionObjectiveScreen_GP4(), () => new GameplayScreen_FinalAmbush(),
-                    () => new MissionObjectiveScreen_TraderJoze(), () => new TraderJose(),
-                    () => new MissionObjectiveScreen_GB(), () => new GroundBattle(),
-                    () => new MissionObjectiveScreen_TraderJoze2(), () => new TraderJoseEB(),
-                    () => new MissionObjectiveScreen_EB(), () => new EngageTheBoss(),
-                    () => new MissionObjectiveScreen_CarChase(), () => new CarChase(),
-                    () => new TwoPlayer_GP1(), () => new TwoPlayer_GP2(), () => new TwoPlayer_GroundBattle(),
-                    () => new TwoPlayer_EngageTheBoss(), () => new TwoPlayer_CarChase(), () => new TwoPlayerResume(),
-                    () => new PauseMenu(), () => new PlayerProfileScreen(false), () => new MedalScreen(false),
-                    () => new EarnedMedals(new ScreenManager.PlayerProfile()), () => new AwardedMedals(),
-                    () => new ThankYou(),
-                };
-                foreach (Func<GameScreen> screen in screens)
-                {
-                    game.Show(new BackgroundScreen(), screen());
+                    game.StartAtMainMenu();
+                    game.NextPage(1);
+                    game.Press(PlayerIndex.One, Buttons.A);
+                    game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
+                    game.Run(() =>
+                    {
+                        Gamer.SignedInGamers.SignIn(PlayerIndex.One);
+                        game.ScreenManager.TraineeName = Gamer.SignedInGamers[PlayerIndex.One].Gamertag;
+                        game.ScreenManager.AgentTrainingStage = passed;
+                    });
+                    game.Press(PlayerIndex.One, Buttons.Y);
+                    game.StepUntil(() => game.ScreenManager.GetScreens().Last().GetType() == next, 60);
                     game.Step(3);
                 }
             }
             finally
             {
-                Gamer.SignedInGamers.SignOut(PlayerIndex.One);
-                Gamer.SignedInGamers.SignOut(PlayerIndex.Two);
+                game.Run(() => Gamer.SignedInGamers.SignOut(PlayerIndex.One));
             }
         }
     }

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
+using static GameStateManagement.Tests.GameFixture;
 
 namespace GameStateManagement.Tests
 {
@@ -35,14 +35,14 @@ namespace GameStateManagement.Tests
                 MainMenu menu = (MainMenu)game.Top;
                 for (int page = 2; page <= 8; page++)
                 {
-                    NextPage(1);
-                    Assert.Equal(page, Read<int>(menu, "currentMenuItem"));
+                    game.NextPage(1);
+                    Assert.Equal(page, game.Read<int>(menu, "currentMenuItem"));
                 }
                 // Page 8 is the last; the stick pushed up goes back to the options page.
-                NextPage(1);
-                Assert.Equal(8, Read<int>(menu, "currentMenuItem"));
+                game.NextPage(1);
+                Assert.Equal(8, game.Read<int>(menu, "currentMenuItem"));
                 game.Hold(PlayerIndex.One, 0, new Vector2(0, 1), 3);
-                Assert.Equal(7, Read<int>(menu, "currentMenuItem"));
+                Assert.Equal(7, game.Read<int>(menu, "currentMenuItem"));
 
                 // D-pad right turns the selected row off, d-pad down selects the next row.
                 game.Press(PlayerIndex.One, Buttons.DPadRight);
@@ -74,7 +74,7 @@ namespace GameStateManagement.Tests
             game.StartAtMainMenu();
             try
             {
-                NextPage(7);
+                game.NextPage(7);
                 game.Press(PlayerIndex.One, Buttons.A);
                 MessageBoxScreen box = Assert.IsType<MessageBoxScreen>(game.Top);
                 game.Run(() => Assert.Equal("Are you sure you want to exit the game?", box.message));
@@ -86,7 +86,7 @@ namespace GameStateManagement.Tests
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is ThankYou, 60);
                 GameScreen thankYou = game.Top;
-                game.Run(() => Assert.Equal("Upsell", Get<Sprite>(thankYou, "BackgroundBase").mSpriteTexture.Name));
+                game.Run(() => Assert.Equal("Upsell", Field<Sprite>(thankYou, "BackgroundBase").mSpriteTexture.Name));
             }
             finally
             {
@@ -101,12 +101,12 @@ namespace GameStateManagement.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                NextPage(7);
+                game.NextPage(7);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is ThankYou, 60);
                 GameScreen thankYou = game.Top;
-                game.Run(() => Assert.Equal("Thanks", Get<Sprite>(thankYou, "BackgroundBase").mSpriteTexture.Name));
+                game.Run(() => Assert.Equal("Thanks", Field<Sprite>(thankYou, "BackgroundBase").mSpriteTexture.Name));
             }
             finally
             {
@@ -123,7 +123,7 @@ namespace GameStateManagement.Tests
             StringWriter output = new StringWriter();
             try
             {
-                NextPage(7);
+                game.NextPage(7);
                 game.Press(PlayerIndex.One, Buttons.Y);
                 MessageBoxScreen box = Assert.IsType<MessageBoxScreen>(game.Top);
                 game.Run(() => Assert.Equal("Oops! Only a signed in live profile can brag.", box.message));
@@ -154,7 +154,7 @@ namespace GameStateManagement.Tests
             StringWriter output = new StringWriter();
             try
             {
-                NextPage(7);
+                game.NextPage(7);
                 Console.SetOut(output);
                 game.Hold(PlayerIndex.Two, Buttons.X, Vector2.Zero, 6);
 
@@ -181,12 +181,12 @@ namespace GameStateManagement.Tests
             try
             {
                 MainMenu menu = (MainMenu)game.Top;
-                NextPage(4);
+                game.NextPage(4);
                 game.Step(10);
 
                 // The message is drawn in white on the row where the full game lists the hall of
                 // fame; the trial page asks for no sign-in and no storage device.
-                Assert.Equal(5, Read<int>(menu, "currentMenuItem"));
+                Assert.Equal(5, game.Read<int>(menu, "currentMenuItem"));
                 Assert.True(WhitePixelsOnTheHallOfFameRow(menu) > 0);
                 game.Run(() =>
                 {
@@ -210,14 +210,14 @@ namespace GameStateManagement.Tests
                 // Enrolled on page 3, the player's profile is read from the empty storage device; a
                 // mission aborted from its pause menu books the abort and writes the hall of fame.
                 game.Run(() => Gamer.SignedInGamers.SignIn(PlayerIndex.One));
-                NextPage(2);
+                game.NextPage(2);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.StorageDisk != null);
                 game.Show(new BackgroundScreen(), new GameplayScreen_Simple());
                 game.Step(3);
                 game.Press(PlayerIndex.One, Buttons.Start);
                 PauseMenu pause = Assert.IsType<PauseMenu>(game.Top);
-                game.StepUntil(() => Get<bool>(pause, "timeToMoveOn"), 200);
+                game.StepUntil(() => Field<bool>(pause, "timeToMoveOn"), 200);
                 for (int row = 2; row <= 6; row++)
                     game.Hold(PlayerIndex.One, 0, new Vector2(0, -1), 1);
                 game.Press(PlayerIndex.One, Buttons.A);
@@ -231,13 +231,13 @@ namespace GameStateManagement.Tests
                     game.ScreenManager.hallOfFameData.Clear();
                 });
                 MainMenu menu = (MainMenu)game.Top;
-                NextPage(3);
+                game.NextPage(3);
                 // The first push from page 4 stops on page 5 (issue 12).
-                NextPage(1);
+                game.NextPage(1);
                 game.Step(10);
 
-                Assert.Equal(5, Read<int>(menu, "currentMenuItem"));
-                Assert.True(Read<bool>(menu, "readyToListHallOfFameData"));
+                Assert.Equal(5, game.Read<int>(menu, "currentMenuItem"));
+                Assert.True(game.Read<bool>(menu, "readyToListHallOfFameData"));
                 game.Run(() => Assert.Equal(1, game.ScreenManager.hallOfFameData["Player One"].NumberOfMissions));
             }
             finally
@@ -254,15 +254,15 @@ namespace GameStateManagement.Tests
             game.StartAtMainMenu();
             try
             {
-                NextPage(5);
+                game.NextPage(5);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is MedalScreen, 60);
                 MedalScreen medals = (MedalScreen)game.Top;
 
                 game.Hold(PlayerIndex.One, 0, new Vector2(0, -1), 1);
                 game.Hold(PlayerIndex.One, 0, new Vector2(1, 0), 1);
-                Assert.Equal(2, Read<int>(medals, "HighlightedRow"));
-                Assert.Equal(2, Read<int>(medals, "HighlightedColumn"));
+                Assert.Equal(2, game.Read<int>(medals, "HighlightedRow"));
+                Assert.Equal(2, game.Read<int>(medals, "HighlightedColumn"));
 
                 game.Press(PlayerIndex.One, Buttons.B);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Length == 1 && game.ScreenManager.GetScreens()[0] is MainMenu, 120);
@@ -279,7 +279,7 @@ namespace GameStateManagement.Tests
             game.StartAtMainMenu();
             try
             {
-                NextPage(1);
+                game.NextPage(1);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
 
@@ -296,11 +296,11 @@ namespace GameStateManagement.Tests
                 GameScreen assignment = game.Top;
                 // A, held, starts the assignment once its instructions have been shown, then fires.
                 KeyboardGamePads.SetState(PlayerIndex.Two, Buttons.A, Vector2.Zero, Vector2.Zero);
-                game.StepUntil(() => Get<object>(assignment, "currentGameState").ToString() == "AssignmentInProgress", 200);
-                game.StepUntil(() => Get<List<Fireball>>(assignment, "shipBullets").Any(b => b.Visible), 60);
+                game.StepUntil(() => Field<object>(assignment, "currentGameState").ToString() == "AssignmentInProgress", 200);
+                game.StepUntil(() => Field<List<Fireball>>(assignment, "shipBullets").Any(b => b.Visible), 60);
 
                 // The fifth facility down ends it.
-                game.Run(() => Set(assignment, "facilitiesHit", 5));
+                game.Run(() => SetField(assignment, "facilitiesHit", 5));
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 300);
                 game.Run(() => Assert.Equal(ScreenManager.TraineePhase.MissileTraining, game.ScreenManager.AgentTrainingStage));
 
@@ -323,7 +323,7 @@ namespace GameStateManagement.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                NextPage(1);
+                game.NextPage(1);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
                 // The four assignments before the drive passed.
@@ -337,10 +337,10 @@ namespace GameStateManagement.Tests
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy_CarDriving, 60);
                 GameScreen drive = game.Top;
                 KeyboardGamePads.SetState(PlayerIndex.One, Buttons.A, Vector2.Zero, Vector2.Zero);
-                game.StepUntil(() => Get<object>(drive, "currentGameState").ToString() == "AssignmentInProgress", 200);
+                game.StepUntil(() => Field<object>(drive, "currentGameState").ToString() == "AssignmentInProgress", 200);
 
                 // Up drives the car on.
-                Sprite car = Read<Sprite>(drive, "RaceCar");
+                Sprite car = game.Read<Sprite>(drive, "RaceCar");
                 Vector2 start = Vector2.Zero, driven = Vector2.Zero;
                 game.Run(() => start = car.Position);
                 game.Hold(PlayerIndex.One, Buttons.DPadUp, Vector2.Zero, 20);
@@ -351,8 +351,8 @@ namespace GameStateManagement.Tests
                 // box lies 20 to 60 px left of its position.
                 game.Run(() =>
                 {
-                    Set(drive, "lastHitNumber", 4);
-                    car.Position = Get<Sprite>(drive, "TrainingAcademy_Car_Number5").Position + new Vector2(60, 0);
+                    SetField(drive, "lastHitNumber", 4);
+                    car.Position = Field<Sprite>(drive, "TrainingAcademy_Car_Number5").Position + new Vector2(60, 0);
                 });
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 120);
                 game.Run(() =>
@@ -376,7 +376,7 @@ namespace GameStateManagement.Tests
             game.StartAtMainMenu();
             try
             {
-                NextPage(1);
+                game.NextPage(1);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
                 game.Run(() => Gamer.SignedInGamers.SignIn(PlayerIndex.One));
@@ -390,7 +390,7 @@ namespace GameStateManagement.Tests
                 // Abort the assignment: d-pad up selects the second row.
                 game.Press(PlayerIndex.One, Buttons.Start);
                 pause = Assert.IsType<PauseMenu_TrainingAcademy>(game.Top);
-                game.StepUntil(() => Get<bool>(pause, "timeToMoveOn"), 200);
+                game.StepUntil(() => Field<bool>(pause, "timeToMoveOn"), 200);
                 game.Press(PlayerIndex.One, Buttons.DPadUp);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.Press(PlayerIndex.One, Buttons.A);
@@ -418,22 +418,22 @@ namespace GameStateManagement.Tests
             try
             {
                 MainMenu menu = (MainMenu)game.Top;
-                NextPage(2);
+                game.NextPage(2);
                 // The first A signs in the player, the second enrols.
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.Run(() => Assert.NotNull(Gamer.SignedInGamers[PlayerIndex.One]));
                 game.Press(PlayerIndex.One, Buttons.A);
-                Assert.True(Read<bool>(menu, "leaderHasEnrolled"));
+                Assert.True(game.Read<bool>(menu, "leaderHasEnrolled"));
 
                 game.Press(PlayerIndex.One, Buttons.Y);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is PlayerProfileScreen, 60);
                 GameScreen profile = game.Top;
-                game.StepUntil(() => Get<bool>(profile, "timeToMoveOn"), 200);
+                game.StepUntil(() => Field<bool>(profile, "timeToMoveOn"), 200);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is MissionLevel, 60);
 
                 MissionLevel level = (MissionLevel)game.Top;
-                game.StepUntil(() => Get<bool>(level, "timeToMoveOn"), 200);
+                game.StepUntil(() => Field<bool>(level, "timeToMoveOn"), 200);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is MissionObjectiveScreen_GP1, 60);
             }
@@ -454,7 +454,7 @@ namespace GameStateManagement.Tests
             game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy_FiringMissiles, 60);
             game.Press(PlayerIndex.One, Buttons.Start);
             PauseMenu_TrainingAcademy pause = Assert.IsType<PauseMenu_TrainingAcademy>(game.Top);
-            game.StepUntil(() => Get<bool>(pause, "timeToMoveOn"), 200);
+            game.StepUntil(() => Field<bool>(pause, "timeToMoveOn"), 200);
             return pause;
         }
 
@@ -474,41 +474,12 @@ namespace GameStateManagement.Tests
                     device.SetRenderTarget(null);
                     Color[] pixels = new Color[target.Width * target.Height];
                     target.GetData(pixels);
-                    int left = (int)Get<float>(menu, "hofXpositionCell1"), top = (int)Get<float>(menu, "hofRowYPosition");
+                    int left = (int)Field<float>(menu, "hofXpositionCell1"), top = (int)Field<float>(menu, "hofRowYPosition");
                     for (int y = top; y < top + 20; y++)
                         white += pixels.Skip(y * target.Width + left).Take(500).Count(pixel => pixel == Color.White);
                 }
             });
             return white;
-        }
-
-        /// <summary>
-        /// Pulls player one's left stick down, one push a page, as a player turns the main menu.
-        /// </summary>
-        void NextPage(int pages)
-        {
-            for (int i = 0; i < pages; i++)
-                game.Hold(PlayerIndex.One, 0, new Vector2(0, -1), 3);
-        }
-
-        /// <summary>
-        /// A private field of a screen, read on the game's thread.
-        /// </summary>
-        T Read<T>(object screen, string field)
-        {
-            T value = default(T);
-            game.Run(() => value = Get<T>(screen, field));
-            return value;
-        }
-
-        static T Get<T>(object screen, string field)
-        {
-            return (T)screen.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
-        }
-
-        static void Set(object screen, string field, object value)
-        {
-            screen.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, value);
         }
     }
 }

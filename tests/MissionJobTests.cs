@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
+using static GameStateManagement.Tests.GameFixture;
 
 namespace GameStateManagement.Tests
 {
@@ -423,8 +423,7 @@ namespace GameStateManagement.Tests
                 if (Gamer.SignedInGamers[PlayerIndex.One] == null)
                     Gamer.SignedInGamers.SignIn(PlayerIndex.One);
             });
-            game.Hold(PlayerIndex.One, 0, new Vector2(0, -1), 2);
-            game.Hold(PlayerIndex.One, 0, new Vector2(0, -1), 2);
+            game.NextPage(2);
             game.Press(PlayerIndex.One, Buttons.A);
             if (fullGame)
                 game.StepUntil(() => game.ScreenManager.StorageDisk != null);
@@ -437,6 +436,8 @@ namespace GameStateManagement.Tests
         {
             game.Run(() =>
             {
+                // A one-player mission, as Y on page 3 starts it.
+                game.ScreenManager.Is2PlayerGame = false;
                 game.ScreenManager.LeaderMissionStats.StageLevel = stageLevel;
                 LoadingScreen.Load(game.ScreenManager, true, new BackgroundScreen(), briefing);
             });
@@ -501,16 +502,6 @@ namespace GameStateManagement.Tests
                 Gamer.SignedInGamers.SignOut(PlayerIndex.One);
                 Guide.SimulateTrialMode = true;
             });
-        }
-
-        static T Field<T>(object screen, string name)
-        {
-            return (T)screen.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
-        }
-
-        static void SetField(object screen, string name, object value)
-        {
-            screen.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, value);
         }
     }
 }

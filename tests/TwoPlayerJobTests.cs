@@ -1,10 +1,10 @@
 using System;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
+using static GameStateManagement.Tests.GameFixture;
 
 namespace GameStateManagement.Tests
 {
@@ -95,13 +95,13 @@ namespace GameStateManagement.Tests
 
                 // Both cars drive and turn; then a car rams the enemy's, and X shows the medals.
                 TwoPlayer_CarChase chase = HoldUntil<TwoPlayer_CarChase>(PlayerIndex.One, Buttons.A);
-                Vector2 car1 = (Vector2)Field(chase, "Agent1sCar.Position"), car2 = (Vector2)Field(chase, "Agent2sCar.Position");
+                Vector2 car1 = game.Read<Vector2>(chase, "Agent1sCar.Position"), car2 = game.Read<Vector2>(chase, "Agent2sCar.Position");
                 HoldBoth(Buttons.RightTrigger, Right, 30);
-                Assert.NotEqual(car1, (Vector2)Field(chase, "Agent1sCar.Position"));
-                Assert.NotEqual(car2, (Vector2)Field(chase, "Agent2sCar.Position"));
-                game.Run(() => ((Sprite)Read(chase, "Agent1sCar")).Position = ((Sprite)Read(chase, "EnemyCar")).Position);
+                Assert.NotEqual(car1, game.Read<Vector2>(chase, "Agent1sCar.Position"));
+                Assert.NotEqual(car2, game.Read<Vector2>(chase, "Agent2sCar.Position"));
+                game.Run(() => (Field<Sprite>(chase, "Agent1sCar")).Position = (Field<Sprite>(chase, "EnemyCar")).Position);
                 game.Step(2);
-                Assert.Equal("Captured", Field(chase, "OzakasStatus").ToString());
+                Assert.Equal("Captured", game.Read<object>(chase, "OzakasStatus").ToString());
                 HoldUntil<AwardedMedals>(PlayerIndex.Two, Buttons.X);
             }
             finally
@@ -139,8 +139,7 @@ namespace GameStateManagement.Tests
         // Page 3 of the main menu, where A enrols pad 1 as the leader.
         void EnrolOnPage3()
         {
-            game.Hold(PlayerIndex.One, 0, Down, 1);
-            game.Hold(PlayerIndex.One, 0, Down, 1);
+            game.NextPage(2);
             game.Press(PlayerIndex.One, Buttons.A);
         }
 
@@ -166,14 +165,14 @@ namespace GameStateManagement.Tests
         // Both jets climb and fire, then the stage position is set to the chapter's length.
         void PlayTheJets(GameScreen chapter, int stageLength)
         {
-            float y1 = (float)Field(chapter, "HelicopterGunship.Position.Y"), y2 = (float)Field(chapter, "HelicopterGunship2.Position.Y");
-            int missiles1 = (int)Field(chapter, "Jet1MissileCount"), missiles2 = (int)Field(chapter, "Jet2MissileCount");
+            float y1 = game.Read<float>(chapter, "HelicopterGunship.Position.Y"), y2 = game.Read<float>(chapter, "HelicopterGunship2.Position.Y");
+            int missiles1 = game.Read<int>(chapter, "Jet1MissileCount"), missiles2 = game.Read<int>(chapter, "Jet2MissileCount");
             HoldBoth(Buttons.A, Up, 20);
-            Assert.True((float)Field(chapter, "HelicopterGunship.Position.Y") < y1);
-            Assert.True((float)Field(chapter, "HelicopterGunship2.Position.Y") < y2);
-            Assert.True((int)Field(chapter, "Jet1MissileCount") < missiles1);
-            Assert.True((int)Field(chapter, "Jet2MissileCount") < missiles2);
-            game.Run(() => chapter.GetType().GetField("currentGamePosition", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(chapter, (float)stageLength));
+            Assert.True(game.Read<float>(chapter, "HelicopterGunship.Position.Y") < y1);
+            Assert.True(game.Read<float>(chapter, "HelicopterGunship2.Position.Y") < y2);
+            Assert.True(game.Read<int>(chapter, "Jet1MissileCount") < missiles1);
+            Assert.True(game.Read<int>(chapter, "Jet2MissileCount") < missiles2);
+            game.Run(() => SetField(chapter, "currentGamePosition", (float)stageLength));
         }
 
         // Issue 11: right after the chapter starts both agents walk right and fire until the
@@ -181,29 +180,29 @@ namespace GameStateManagement.Tests
         // then the game position is set to the chapter's end.
         void PlayTheAgents(GameScreen chapter, float endPosition)
         {
-            int bullets1 = (int)Field(chapter, "BulletInventoryAgent1"), bullets2 = (int)Field(chapter, "BulletInventoryAgent2");
+            int bullets1 = game.Read<int>(chapter, "BulletInventoryAgent1"), bullets2 = game.Read<int>(chapter, "BulletInventoryAgent2");
             KeyboardGamePads.SetState(PlayerIndex.One, Buttons.RightTrigger, Right, Vector2.Zero);
             KeyboardGamePads.SetState(PlayerIndex.Two, Buttons.RightTrigger, Right, Vector2.Zero);
-            game.StepUntil(() => (float)Read(chapter, "currentGamePosition") > 0, 120);
+            game.StepUntil(() => Field<float>(chapter, "currentGamePosition") > 0, 120);
             KeyboardGamePads.ClearState(PlayerIndex.One);
             KeyboardGamePads.ClearState(PlayerIndex.Two);
             // Both have reached SCROLL_STARTPOSITION_X, 400.
-            Assert.True((float)Field(chapter, "Agent_One.Position.X") >= 400);
-            Assert.True((float)Field(chapter, "Agent_Two.Position.X") >= 400);
-            Assert.True((int)Field(chapter, "BulletInventoryAgent1") < bullets1);
-            Assert.True((int)Field(chapter, "BulletInventoryAgent2") < bullets2);
+            Assert.True(game.Read<float>(chapter, "Agent_One.Position.X") >= 400);
+            Assert.True(game.Read<float>(chapter, "Agent_Two.Position.X") >= 400);
+            Assert.True(game.Read<int>(chapter, "BulletInventoryAgent1") < bullets1);
+            Assert.True(game.Read<int>(chapter, "BulletInventoryAgent2") < bullets2);
 
             // Agents stop where their opaque 40 px middles meet (centres 40 px apart), and the
             // sandbags' 100 by 60 px (centres 70 px apart), within a 4.5 px step and pixel rounding.
             game.Hold(PlayerIndex.One, 0, Down, 30);
-            Vector2 agent2 = (Vector2)Field(chapter, "Agent_Two.Position");
-            Assert.InRange(agent2.Y - (float)Field(chapter, "Agent_One.Position.Y"), 38f, 44.5f);
+            Vector2 agent2 = game.Read<Vector2>(chapter, "Agent_Two.Position");
+            Assert.InRange(agent2.Y - game.Read<float>(chapter, "Agent_One.Position.Y"), 38f, 44.5f);
             game.Hold(PlayerIndex.Two, 0, Up, 10);
-            Assert.Equal(agent2, (Vector2)Field(chapter, "Agent_Two.Position"));
+            Assert.Equal(agent2, game.Read<Vector2>(chapter, "Agent_Two.Position"));
             game.Hold(PlayerIndex.One, 0, Left, 45);
-            Assert.InRange((float)Field(chapter, "Agent_One.Position.X") - (float)Field(chapter, "Sandbags1.Position.X"), 68f, 74.5f);
+            Assert.InRange(game.Read<float>(chapter, "Agent_One.Position.X") - game.Read<float>(chapter, "Sandbags1.Position.X"), 68f, 74.5f);
 
-            game.Run(() => chapter.GetType().GetField("currentGamePosition", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(chapter, endPosition));
+            game.Run(() => SetField(chapter, "currentGamePosition", endPosition));
         }
 
         void HoldBoth(Buttons buttons, Vector2 leftStick, int frames)
@@ -231,23 +230,6 @@ namespace GameStateManagement.Tests
             T screen = null;
             game.Run(() => screen = (T)Array.Find(game.ScreenManager.GetScreens(), s => s is T));
             return screen;
-        }
-
-        // A private field of a screen, or a dotted path through it ("Agent_One.Position.X"),
-        // read on the game's thread.
-        object Field(object owner, string path)
-        {
-            object value = null;
-            game.Run(() => value = Read(owner, path));
-            return value;
-        }
-
-        // The same, for code already running on the game's thread.
-        static object Read(object owner, string path)
-        {
-            foreach (string name in path.Split('.'))
-                owner = owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-            return owner;
         }
     }
 }
