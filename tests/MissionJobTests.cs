@@ -378,6 +378,29 @@ namespace GameStateManagement.Tests
         }
 
         [Fact]
+        public void ATrialPlayerQuitsAMissionFromThePauseMenuStraightToTheMainMenu()
+        {
+            game.StartAtMainMenu();
+            try
+            {
+                EnrolPlayerOne(false);
+                OpenBriefing(new MissionObjectiveScreen_GP4(), 4);
+                HoldUntilOnTop(Buttons.A, typeof(GameplayScreen_FinalAmbush));
+
+                // Quit is the seventh row; from stage 4 on the full game asks to save, a trial not.
+                OpenPauseMenu();
+                for (int i = 0; i < 6; i++)
+                    game.Hold(PlayerIndex.One, 0, new Vector2(0, -1), 2);
+                game.Press(PlayerIndex.One, Buttons.A);
+                game.StepUntil(() => game.ScreenManager.GetScreens().Length == 1 && game.ScreenManager.GetScreens()[0] is MainMenu, 120);
+            }
+            finally
+            {
+                CleanUp();
+            }
+        }
+
+        [Fact]
         public void PlayerProfileAndEarnedMedalsShowTheSavedProfile()
         {
             game.StartAtMainMenu();
