@@ -116,6 +116,26 @@ namespace GameStateManagement.Tests
         }
 
         /// <summary>
+        /// Holds the buttons on the pad until a screen of type T is on top (screens take them only
+        /// after a hold), then lets go for a frame; returns that screen.
+        /// </summary>
+        public T HoldUntilOnTop<T>(PlayerIndex player, Buttons buttons) where T : GameScreen
+        {
+            T screen = null;
+            KeyboardGamePads.SetState(player, buttons, Vector2.Zero, Vector2.Zero);
+            try
+            {
+                StepUntil(() => (screen = ScreenManager.GetScreens().Last() as T) != null, 900);
+            }
+            finally
+            {
+                KeyboardGamePads.ClearState(player);
+            }
+            Step(1);
+            return screen;
+        }
+
+        /// <summary>
         /// Pulls player one's left stick down, one push a page, as a player turns the main menu.
         /// </summary>
         public void NextPage(int pages)

@@ -34,9 +34,9 @@ namespace GameStateManagement.Tests
                 // Y opens the profile, A the difficulty, A the GP1 briefing, A the chapter.
                 game.Press(PlayerIndex.One, Buttons.Y);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is PlayerProfileScreen);
-                HoldUntilOnTop(Buttons.A, typeof(MissionLevel));
-                HoldUntilOnTop(Buttons.A, typeof(MissionObjectiveScreen_GP1));
-                GameScreen chapter = HoldUntilOnTop(Buttons.A, typeof(GameplayScreen_Simple));
+                game.HoldUntilOnTop<MissionLevel>(PlayerIndex.One, Buttons.A);
+                game.HoldUntilOnTop<MissionObjectiveScreen_GP1>(PlayerIndex.One, Buttons.A);
+                GameScreen chapter = game.HoldUntilOnTop<GameplayScreen_Simple>(PlayerIndex.One, Buttons.A);
 
                 // The gunship flies forward and fires.
                 game.Hold(PlayerIndex.One, Buttons.A, new Vector2(1, 0), 30);
@@ -65,7 +65,7 @@ namespace GameStateManagement.Tests
             {
                 EnrolPlayerOne(true);
                 OpenBriefing(new MissionObjectiveScreen_GP4(), 4);
-                GameScreen chapter = HoldUntilOnTop(Buttons.A, typeof(GameplayScreen_FinalAmbush));
+                GameScreen chapter = game.HoldUntilOnTop<GameplayScreen_FinalAmbush>(PlayerIndex.One, Buttons.A);
 
                 PlayForward(chapter, "HelicopterGunship");
                 game.Run(() => SetField(chapter, "currentGamePosition", (float)game.ScreenManager.Stage4Length));
@@ -89,7 +89,7 @@ namespace GameStateManagement.Tests
                 // The points the chapter before left: a grenade (3000) but not the long shot (17000).
                 game.Run(() => game.ScreenManager.PointsEarned = 4000);
                 OpenBriefing(new MissionObjectiveScreen_TraderJoze(), 5);
-                HoldUntilOnTop(Buttons.A, typeof(TraderJose));
+                game.HoldUntilOnTop<TraderJose>(PlayerIndex.One, Buttons.A);
 
                 // Right highlights the grenades; A asks to confirm, A buys.
                 game.Hold(PlayerIndex.One, 0, new Vector2(1, 0), 2);
@@ -106,7 +106,7 @@ namespace GameStateManagement.Tests
                 Assert.IsType<TraderJose>(game.Top);
 
                 // X asks to leave the shop once its hold is over; A leaves.
-                HoldUntilOnTop(Buttons.X, typeof(MessageBoxScreen));
+                game.HoldUntilOnTop<MessageBoxScreen>(PlayerIndex.One, Buttons.X);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => SavedMission().StageLevel == 6);
                 Assert.IsType<MissionObjectiveScreen_GB>(game.Top);
@@ -160,7 +160,7 @@ namespace GameStateManagement.Tests
             {
                 EnrolPlayerOne(true);
                 OpenBriefing(new MissionObjectiveScreen_GB(), 6);
-                GameScreen chapter = HoldUntilOnTop(Buttons.A, typeof(GroundBattle));
+                GameScreen chapter = game.HoldUntilOnTop<GroundBattle>(PlayerIndex.One, Buttons.A);
 
                 PlayForward(chapter, "Agent_One");
                 game.Run(() => SetField(chapter, "currentGamePosition", 35f));
@@ -183,7 +183,7 @@ namespace GameStateManagement.Tests
                 EnrolPlayerOne(true);
                 game.Run(() => game.ScreenManager.PointsEarned = 1000);
                 OpenBriefing(new MissionObjectiveScreen_TraderJoze2(), 7);
-                HoldUntilOnTop(Buttons.A, typeof(TraderJoseEB));
+                game.HoldUntilOnTop<TraderJoseEB>(PlayerIndex.One, Buttons.A);
 
                 // Right, down highlights the bullets; A asks to confirm, A buys ten.
                 game.Hold(PlayerIndex.One, 0, new Vector2(1, 0), 2);
@@ -194,7 +194,7 @@ namespace GameStateManagement.Tests
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TraderJoseEB);
                 game.Run(() => Assert.Equal(60, game.ScreenManager.BulletCount));
 
-                HoldUntilOnTop(Buttons.X, typeof(MessageBoxScreen));
+                game.HoldUntilOnTop<MessageBoxScreen>(PlayerIndex.One, Buttons.X);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => SavedMission().StageLevel == 8);
                 Assert.IsType<MissionObjectiveScreen_EB>(game.Top);
@@ -214,7 +214,7 @@ namespace GameStateManagement.Tests
             {
                 EnrolPlayerOne(true);
                 OpenBriefing(new MissionObjectiveScreen_EB(), 8);
-                GameScreen chapter = HoldUntilOnTop(Buttons.A, typeof(EngageTheBoss));
+                GameScreen chapter = game.HoldUntilOnTop<EngageTheBoss>(PlayerIndex.One, Buttons.A);
 
                 PlayForward(chapter, "Agent_One");
                 game.Run(() => SetField(chapter, "currentGamePosition", 36f));
@@ -236,7 +236,7 @@ namespace GameStateManagement.Tests
             {
                 EnrolPlayerOne(true);
                 OpenBriefing(new MissionObjectiveScreen_CarChase(), 9);
-                GameScreen chapter = HoldUntilOnTop(Buttons.A, typeof(CarChase));
+                GameScreen chapter = game.HoldUntilOnTop<CarChase>(PlayerIndex.One, Buttons.A);
 
                 // The right trigger drives the agent's car on.
                 Vector2 start = Vector2.Zero;
@@ -319,7 +319,7 @@ namespace GameStateManagement.Tests
             {
                 EnrolPlayerOne(true);
                 OpenBriefing(new MissionObjectiveScreen_GP4(), 4);
-                GameScreen chapter = HoldUntilOnTop(Buttons.A, typeof(GameplayScreen_FinalAmbush));
+                GameScreen chapter = game.HoldUntilOnTop<GameplayScreen_FinalAmbush>(PlayerIndex.One, Buttons.A);
 
                 // Resume.
                 GameScreen pause = OpenPauseMenu();
@@ -343,7 +343,7 @@ namespace GameStateManagement.Tests
                     }
                     game.Press(PlayerIndex.One, Buttons.A);
                     game.StepUntil(() => game.ScreenManager.GetScreens().Last().GetType() == item);
-                    HoldUntilOnTop(Buttons.B, typeof(PauseMenu));
+                    game.HoldUntilOnTop<PauseMenu>(PlayerIndex.One, Buttons.B);
                     game.StepUntil(() => Field<bool>(pause, "timeToMoveOn"));
                 }
 
@@ -385,7 +385,7 @@ namespace GameStateManagement.Tests
             {
                 EnrolPlayerOne(false);
                 OpenBriefing(new MissionObjectiveScreen_GP4(), 4);
-                HoldUntilOnTop(Buttons.A, typeof(GameplayScreen_FinalAmbush));
+                game.HoldUntilOnTop<GameplayScreen_FinalAmbush>(PlayerIndex.One, Buttons.A);
 
                 // Quit is the seventh row; from stage 4 on the full game asks to save, a trial not.
                 OpenPauseMenu();
@@ -423,7 +423,7 @@ namespace GameStateManagement.Tests
                 game.Run(() => Assert.Equal(3, Field<ScreenManager.PlayerProfile>(profile, "agentProfile").SuccessfulMissions));
 
                 // Start opens the earned medals of the profile shown.
-                GameScreen medals = HoldUntilOnTop(Buttons.Start, typeof(EarnedMedals));
+                GameScreen medals = game.HoldUntilOnTop<EarnedMedals>(PlayerIndex.One, Buttons.Start);
                 game.Run(() => Assert.True(Field<ScreenManager.PlayerProfile>(medals, "agentProfile").Medal41_BullsEye));
                 game.Press(PlayerIndex.One, Buttons.B);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() == profile);
@@ -465,19 +465,6 @@ namespace GameStateManagement.Tests
                 LoadingScreen.Load(game.ScreenManager, true, new BackgroundScreen(), briefing);
             });
             game.StepUntil(() => game.ScreenManager.GetScreens().Last() == briefing);
-        }
-
-        /// <summary>
-        /// Holds the buttons on pad one until a screen of the type is on top (screens take them
-        /// only after a hold), then lets go; returns that screen.
-        /// </summary>
-        GameScreen HoldUntilOnTop(Buttons buttons, Type screen)
-        {
-            KeyboardGamePads.SetState(PlayerIndex.One, buttons, Vector2.Zero, Vector2.Zero);
-            game.StepUntil(() => game.ScreenManager.GetScreens().Last().GetType() == screen);
-            KeyboardGamePads.ClearState(PlayerIndex.One);
-            game.Step(1);
-            return game.Top;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -33,9 +32,9 @@ namespace GameStateManagement.Tests
             {
                 // Y opens the profile screen over the difficulty menu.
                 EnrolOnPage3();
-                HoldUntil<PlayerProfileScreen>(PlayerIndex.One, Buttons.Y);
+                game.HoldUntilOnTop<PlayerProfileScreen>(PlayerIndex.One, Buttons.Y);
                 // The partner's X brings a box, and pad 2 is not even asked to sign in; B closes it.
-                MessageBoxScreen box = HoldUntil<MessageBoxScreen>(PlayerIndex.Two, Buttons.X);
+                MessageBoxScreen box = game.HoldUntilOnTop<MessageBoxScreen>(PlayerIndex.Two, Buttons.X);
                 Assert.Equal("Sorry, two player mode not enabled in the trial version of the game.", box.message);
                 Assert.False(game.ScreenManager.Is2PlayerGame);
                 Assert.Null(Gamer.SignedInGamers[PlayerIndex.Two]);
@@ -61,7 +60,7 @@ namespace GameStateManagement.Tests
             {
                 // Y opens the profile screen over the difficulty menu.
                 EnrolOnPage3();
-                HoldUntil<PlayerProfileScreen>(PlayerIndex.One, Buttons.Y);
+                game.HoldUntilOnTop<PlayerProfileScreen>(PlayerIndex.One, Buttons.Y);
                 // The partner's X signs pad 2 in through the Guide, then enrols it.
                 KeyboardGamePads.SetState(PlayerIndex.Two, Buttons.X, Vector2.Zero, Vector2.Zero);
                 game.StepUntil(() => game.ScreenManager.Is2PlayerGame);
@@ -73,28 +72,28 @@ namespace GameStateManagement.Tests
                 Assert.Equal("Player Two", game.ScreenManager.LeaderMissionStats.SubordinateName);
 
                 // A leaves the profile, picks the difficulty and starts the GP1 briefing.
-                HoldUntil<MissionObjectiveScreen_GP1>(PlayerIndex.One, Buttons.A);
-                PlayTheJets(HoldUntil<TwoPlayer_GP1>(PlayerIndex.One, Buttons.A), game.ScreenManager.Stage2Length);
+                game.HoldUntilOnTop<MissionObjectiveScreen_GP1>(PlayerIndex.One, Buttons.A);
+                PlayTheJets(game.HoldUntilOnTop<TwoPlayer_GP1>(PlayerIndex.One, Buttons.A), game.ScreenManager.Stage2Length);
                 // Each chapter's own code opens the next briefing (0: no button held).
-                HoldUntil<MissionObjectiveScreen_GP4>(PlayerIndex.One, 0);
-                PlayTheJets(HoldUntil<TwoPlayer_GP2>(PlayerIndex.One, Buttons.A), game.ScreenManager.Stage4Length);
-                HoldUntil<MissionObjectiveScreen_TraderJoze>(PlayerIndex.One, 0);
-                HoldUntil<TraderJose>(PlayerIndex.One, Buttons.A);
+                game.HoldUntilOnTop<MissionObjectiveScreen_GP4>(PlayerIndex.One, 0);
+                PlayTheJets(game.HoldUntilOnTop<TwoPlayer_GP2>(PlayerIndex.One, Buttons.A), game.ScreenManager.Stage4Length);
+                game.HoldUntilOnTop<MissionObjectiveScreen_TraderJoze>(PlayerIndex.One, 0);
+                game.HoldUntilOnTop<TraderJose>(PlayerIndex.One, Buttons.A);
                 // X, once the shop's hold time is over, asks to leave it; A confirms.
-                HoldUntil<MessageBoxScreen>(PlayerIndex.One, Buttons.X);
+                game.HoldUntilOnTop<MessageBoxScreen>(PlayerIndex.One, Buttons.X);
                 game.Press(PlayerIndex.One, Buttons.A);
-                HoldUntil<MissionObjectiveScreen_GB>(PlayerIndex.One, 0);
-                PlayTheAgents(HoldUntil<TwoPlayer_GroundBattle>(PlayerIndex.One, Buttons.A), 35);
-                HoldUntil<MissionObjectiveScreen_TraderJoze2>(PlayerIndex.One, 0);
-                HoldUntil<TraderJoseEB>(PlayerIndex.One, Buttons.A);
-                HoldUntil<MessageBoxScreen>(PlayerIndex.One, Buttons.X);
+                game.HoldUntilOnTop<MissionObjectiveScreen_GB>(PlayerIndex.One, 0);
+                PlayTheAgents(game.HoldUntilOnTop<TwoPlayer_GroundBattle>(PlayerIndex.One, Buttons.A), 35);
+                game.HoldUntilOnTop<MissionObjectiveScreen_TraderJoze2>(PlayerIndex.One, 0);
+                game.HoldUntilOnTop<TraderJoseEB>(PlayerIndex.One, Buttons.A);
+                game.HoldUntilOnTop<MessageBoxScreen>(PlayerIndex.One, Buttons.X);
                 game.Press(PlayerIndex.One, Buttons.A);
-                HoldUntil<MissionObjectiveScreen_EB>(PlayerIndex.One, 0);
-                PlayTheAgents(HoldUntil<TwoPlayer_EngageTheBoss>(PlayerIndex.One, Buttons.A), 36);
-                HoldUntil<MissionObjectiveScreen_CarChase>(PlayerIndex.One, 0);
+                game.HoldUntilOnTop<MissionObjectiveScreen_EB>(PlayerIndex.One, 0);
+                PlayTheAgents(game.HoldUntilOnTop<TwoPlayer_EngageTheBoss>(PlayerIndex.One, Buttons.A), 36);
+                game.HoldUntilOnTop<MissionObjectiveScreen_CarChase>(PlayerIndex.One, 0);
 
                 // Both cars drive and turn; then a car rams the enemy's, and X shows the medals.
-                TwoPlayer_CarChase chase = HoldUntil<TwoPlayer_CarChase>(PlayerIndex.One, Buttons.A);
+                TwoPlayer_CarChase chase = game.HoldUntilOnTop<TwoPlayer_CarChase>(PlayerIndex.One, Buttons.A);
                 Vector2 car1 = game.Read<Vector2>(chase, "Agent1sCar.Position"), car2 = game.Read<Vector2>(chase, "Agent2sCar.Position");
                 HoldBoth(Buttons.RightTrigger, Right, 30);
                 Assert.NotEqual(car1, game.Read<Vector2>(chase, "Agent1sCar.Position"));
@@ -102,7 +101,7 @@ namespace GameStateManagement.Tests
                 game.Run(() => (Field<Sprite>(chase, "Agent1sCar")).Position = (Field<Sprite>(chase, "EnemyCar")).Position);
                 game.Step(2);
                 Assert.Equal("Captured", game.Read<object>(chase, "OzakasStatus").ToString());
-                HoldUntil<AwardedMedals>(PlayerIndex.Two, Buttons.X);
+                game.HoldUntilOnTop<AwardedMedals>(PlayerIndex.Two, Buttons.X);
             }
             finally
             {
@@ -120,12 +119,12 @@ namespace GameStateManagement.Tests
             try
             {
                 OpenTheSavedTwoPlayerCarChase();
-                HoldUntil<TwoPlayer_CarChase>(PlayerIndex.Two, Buttons.X);
+                game.HoldUntilOnTop<TwoPlayer_CarChase>(PlayerIndex.Two, Buttons.X);
                 Assert.True(game.ScreenManager.Is2PlayerGame);
                 Assert.Equal(PlayerIndex.Two, game.ScreenManager.ActiveControllers[1]);
 
                 OpenTheSavedTwoPlayerCarChase();
-                HoldUntil<CarChase>(PlayerIndex.One, Buttons.Y);
+                game.HoldUntilOnTop<CarChase>(PlayerIndex.One, Buttons.Y);
                 Assert.False(game.ScreenManager.Is2PlayerGame);
             }
             finally
@@ -159,7 +158,7 @@ namespace GameStateManagement.Tests
             StorageHandler.SaveCurrentGameStats(device, PlayerIndex.One, mission);
 
             EnrolOnPage3();
-            HoldUntil<TwoPlayerResume>(PlayerIndex.One, Buttons.X);
+            game.HoldUntilOnTop<TwoPlayerResume>(PlayerIndex.One, Buttons.X);
         }
 
         // Both jets climb and fire, then the stage position is set to the chapter's length.
@@ -213,23 +212,6 @@ namespace GameStateManagement.Tests
             KeyboardGamePads.ClearState(PlayerIndex.One);
             KeyboardGamePads.ClearState(PlayerIndex.Two);
             game.Step(1);
-        }
-
-        // Holds the buttons on the pad until the game has put a screen of type T on the stack.
-        T HoldUntil<T>(PlayerIndex player, Buttons buttons) where T : GameScreen
-        {
-            KeyboardGamePads.SetState(player, buttons, Vector2.Zero, Vector2.Zero);
-            try
-            {
-                game.StepUntil(() => Array.Exists(game.ScreenManager.GetScreens(), s => s is T), 900);
-            }
-            finally
-            {
-                KeyboardGamePads.ClearState(player);
-            }
-            T screen = null;
-            game.Run(() => screen = (T)Array.Find(game.ScreenManager.GetScreens(), s => s is T));
-            return screen;
         }
     }
 }
