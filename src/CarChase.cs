@@ -594,10 +594,10 @@ namespace GameStateManagement
 
                 var mat = Matrix.CreateTranslation(new Vector3(RoadNetwork.Position, 0.0f));
                 // The car is rotated about carTextureOrigin (the texture centre) before
-                // translation, which matches how Draw renders it. The enemy matrix reuses the
-                // player car's origin, while Draw renders the enemy with a zero origin.
-                var matrix_myCar = Matrix.CreateTranslation(new Vector3(carTextureOrigin, 0.0f)) * Matrix.CreateRotationZ(AgentsCar.Rotation) * Matrix.CreateTranslation(new Vector3(AgentsCar.Position, 0.0f));
-                var matrix_enemyCar = Matrix.CreateTranslation(new Vector3(carTextureOrigin, 0.0f)) * Matrix.CreateRotationZ(EnemyCar.Rotation) * Matrix.CreateTranslation(new Vector3(EnemyCar.Position, 0.0f));
+                // translation, which matches how Draw renders it. The enemy matrix uses carAngle
+                // and a zero origin, as Draw does for the enemy.
+                var matrix_myCar = Matrix.CreateTranslation(new Vector3(-carTextureOrigin, 0.0f)) * Matrix.CreateRotationZ(AgentsCar.Rotation) * Matrix.CreateTranslation(new Vector3(AgentsCar.Position, 0.0f));
+                var matrix_enemyCar = Matrix.CreateRotationZ(carAngle) * Matrix.CreateTranslation(new Vector3(EnemyCar.Position, 0.0f));
 
                 // Road contact is recomputed every frame from scratch. It is true only when some
                 // opaque car pixel overlaps an opaque road pixel.
@@ -690,7 +690,11 @@ namespace GameStateManagement
                 {
                     if (currentCarSpeed > 0.1f)
                     {
-                        currentCarSpeed -= 0.005f;
+                        currentCarSpeed = Math.Max(currentCarSpeed - 0.005f, 0.1f);
+                    }
+                    else if (currentCarSpeed < 0.1f)
+                    {
+                        currentCarSpeed = Math.Min(currentCarSpeed + 0.005f, 0.1f);
                     }
 
                     if (currentCarSpeed != 0.1f)
