@@ -413,6 +413,7 @@ namespace GameStateManagement
         /// </summary>
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 
@@ -1034,10 +1035,10 @@ namespace GameStateManagement
                 JetMissileCounter++;
                 if (JetMissileCounter > 10)
                 {
-                    if (JetMissileCount > 0)
+                    if (JetMissileCount > 0 && shipBullets.Exists(b => !b.Visible))
                     {
-                        // A missile is deducted even when all five ship bullets are already in
-                        // flight and ShootFireball finds none free.
+                        // A missile is deducted only when one of the five ship bullets is free
+                        // for ShootFireball.
                         JetMissileCount--;
                         // send fireball to screen.
                         ShootFireball();
