@@ -65,7 +65,7 @@ namespace GameStateManagement
                 // Every pad from One to Four is polled directly, not only activeController, so any
                 // connected controller can accept. There is no previous-state check, so this runs
                 // on every frame the A button is held.
-                for (int i = 0; i <= (int)PlayerIndex.Three; i++)
+                for (int i = 0; i <= (int)PlayerIndex.Four; i++)
                 {
                     if (GamePad.GetState((PlayerIndex)i).Buttons.A == ButtonState.Pressed)
                     {
