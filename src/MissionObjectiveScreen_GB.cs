@@ -264,6 +264,13 @@ namespace GameStateManagement
                 {
                     if(!this.isStorageDeviceLoadingFromThisScreen)
                     {
+                        if (this.ScreenManager.StorageDisk != null &&
+                            this.ScreenManager.StorageDisk.IsConnected)
+                        {
+                            this.currentScreenState = cScreenState.Saving;
+                            return;
+                        }
+
                         // The selector opens only when no device is usable and the Guide is
                         // closed, since the Guide cannot show two dialogs at once.
                         if ((this.ScreenManager.StorageDisk == null || 
