@@ -189,6 +189,12 @@ namespace GameStateManagement
                         isStorageDeviceLoadingFromThisScreen = true;
                     }
                 }
+                else if (!isStorageDeviceLoadingFromThisScreen)
+                {
+                    // A connected device is already set, so no selection is needed.
+                    currentScreenState = StorageDeviceScreenStatus.Saving;
+                    return;
+                }
 
                 // Until the selector finishes, the rest of Update is skipped every frame. If the
                 // Guide was already visible, no request is made and result stays null, so the
