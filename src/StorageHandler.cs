@@ -58,13 +58,14 @@ namespace GameStateManagement
                             savedGameFound = true;
 
                         // Open the file.
-                        FileStream fileStream = File.Open(profileFilename, FileMode.OpenOrCreate, FileAccess.Read);
+                        using (FileStream fileStream = File.Open(profileFilename, FileMode.OpenOrCreate, FileAccess.Read))
+                        {
+                            // Read the data from the file.
+                            XmlSerializer serializer = new XmlSerializer(typeof(PlayerMissionStats));
 
-                        // Read the data from the file.
-                        XmlSerializer serializer = new XmlSerializer(typeof(PlayerMissionStats));
-
-                        resumedMissionStats = (PlayerMissionStats)serializer.Deserialize(fileStream);
-                        fileStream.Close();
+                            resumedMissionStats = (PlayerMissionStats)serializer.Deserialize(fileStream);
+                            fileStream.Close();
+                        }
                     }
                     catch(Exception exp)
                     {
