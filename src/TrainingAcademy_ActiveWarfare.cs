@@ -757,7 +757,7 @@ namespace GameStateManagement
         private void updateTerrorOneFiring(GameTime theGameTime)
         {
 
-            Matrix alterEgoTransform = Matrix.CreateTranslation(new Vector3(-agentOrigin, 0.0f)) *
+            Matrix alterEgoTransform = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
                   Matrix.CreateRotationZ(agentOneAngle) *
                   Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
 
