@@ -337,6 +337,8 @@ namespace GameStateManagement
             // Check for pause/unpause
             if (!IsActive)
             {
+                if (!driveStartTime.Equals(0))
+                    driveStartTime = (int)gameTime.TotalGameTime.TotalSeconds - totalTimeDriven;
                 
                 // While covered by the pause menu, the previous pad state is kept equal to the
                 // current one. Otherwise a button still held on resume would count as a fresh
@@ -610,6 +612,8 @@ namespace GameStateManagement
                     {
                         currentCarSpeed -= 0.005f;
                     }
+                    if (currentCarSpeed < 0.1f)
+                        currentCarSpeed = 0.1f;
 
                     if (currentCarSpeed != 0.1f)
                     {
@@ -745,8 +749,8 @@ namespace GameStateManagement
         }
 
         /// <summary>
-        /// Always returns a profile. A default new profile is returned when there is no connected
-        /// device, no file for this gamertag, or when any read or deserialise error occurs.
+        /// A default new profile is returned when there is no connected device or no file for this
+        /// gamertag. A read or deserialise error is passed on to the caller.
         /// </summary>
         public ScreenManager.PlayerProfile RetrievePlayerProfile(StorageDevice device, PlayerIndex currentController)
         {
@@ -775,6 +779,7 @@ namespace GameStateManagement
             }
             catch (Exception) //if file gets not opened. i.e. permission denied
             {
+                throw;
             }
 
             return loadedProfile;
