@@ -415,9 +415,9 @@ namespace GameStateManagement
 
                     if (!grenadeDropped)
                     {
-                        // Holding the button refires on the first frame after each explosion,
+                        // Holding the button refires as soon as each explosion has been tested,
                         // because there is no edge check.
-                        if ((newKeyBoardState.IsKeyDown(Keys.Space) || player1GamePadState.IsButtonDown(Buttons.RightShoulder)))
+                        if (holdExplosion <= 0 && (newKeyBoardState.IsKeyDown(Keys.Space) || player1GamePadState.IsButtonDown(Buttons.RightShoulder)))
                         {
                             grenadeDropped = true;
                             Vector2 heading = new Vector2((float)Math.Cos(agentOneAngle), (float)Math.Sin(agentOneAngle));
