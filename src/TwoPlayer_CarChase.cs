@@ -799,17 +799,16 @@ namespace GameStateManagement
                 // transforms use the same rotation and position that Draw uses.
                 Matrix RoadTransform = Matrix.CreateTranslation(new Vector3(RoadNetwork.Position, 0f));
                 Matrix car1Transform =
-                    Matrix.CreateTranslation(new Vector3(car1TextureOrigin, 0)) *
+                    Matrix.CreateTranslation(new Vector3(-car1TextureOrigin, 0)) *
                         Matrix.CreateRotationZ(Agent1sCar.Rotation) *
                             Matrix.CreateTranslation(new Vector3(Agent1sCar.Position, 0f));
                 Matrix car2Transform =
-                    Matrix.CreateTranslation(new Vector3(car2TextureOrigin, 0)) *
+                    Matrix.CreateTranslation(new Vector3(-car2TextureOrigin, 0)) *
                         Matrix.CreateRotationZ(Agent2sCar.Rotation) *
                             Matrix.CreateTranslation(new Vector3(Agent2sCar.Position, 0f));
                 Matrix enemyCarTransform =
-                    Matrix.CreateTranslation(new Vector3(car1TextureOrigin, 0)) *
-                        Matrix.CreateRotationZ(EnemyCar.Rotation) *
-                            Matrix.CreateTranslation(new Vector3(EnemyCar.Position, 0f));
+                    Matrix.CreateRotationZ(carAngle) *
+                        Matrix.CreateTranslation(new Vector3(EnemyCar.Position, 0f));
 
                 // Cleared first so the flag reflects only this frame's overlap with road pixels.
                 car1inContactWithRoad = false;
@@ -897,7 +896,9 @@ namespace GameStateManagement
                 else if(car1inContactWithRoad)//still decelerate if car is on the road
                 {
                     if (currentCar1Speed > 0.1f)
-                        currentCar1Speed-=0.005f;
+                        currentCar1Speed = Math.Max(0.1f, currentCar1Speed - 0.005f);
+                    else if (currentCar1Speed < 0.1f)
+                        currentCar1Speed = Math.Min(0.1f, currentCar1Speed + 0.005f);
 
                     // The car keeps drifting at its current speed until it is exactly back at
                     // resting speed.
@@ -988,7 +989,9 @@ namespace GameStateManagement
                 else if (car2inContactWithRoad)
                 {
                     if (currentCar2Speed > 0.1f)
-                        currentCar2Speed-=0.005f;
+                        currentCar2Speed = Math.Max(0.1f, currentCar2Speed - 0.005f);
+                    else if (currentCar2Speed < 0.1f)
+                        currentCar2Speed = Math.Min(0.1f, currentCar2Speed + 0.005f);
                     if (currentCar2Speed != 0.1f)
                     {
                         ScrollSpeed = new Vector2(currentCar2Speed, currentCar2Speed);
