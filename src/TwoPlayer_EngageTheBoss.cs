@@ -1497,18 +1497,18 @@ namespace GameStateManagement
             {
                 // Both sides use the AlterEgo texture data, so both agents collide with the same
                 // outline.
-                if (HelperClass.IntersectPixels(sandbagFrom, Agent_One.mSpriteTexture.Width,
-                Agent_One.mSpriteTexture.Height, agentOneTextureData,
-                agentTwoTransform, Agent_Two.mSpriteTexture.Width, Agent_Two.mSpriteTexture.Height, agentOneTextureData))
+                if (HelperClass.IntersectPixels(sandbagFrom, AlterEgo.mSpriteTexture.Width,
+                AlterEgo.mSpriteTexture.Height, agentOneTextureData,
+                agentTwoTransform, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height, agentOneTextureData))
                 {
                     answer = false;
                 }
             }
             else if (!agentOneProbed && (tempSandbagRectangle.Intersects(AgentOneRectangle)))
             {
-                if (HelperClass.IntersectPixels(sandbagFrom, Agent_Two.mSpriteTexture.Width,
-                Agent_Two.mSpriteTexture.Height, agentOneTextureData,
-                agentOneTransform, Agent_One.mSpriteTexture.Width, Agent_One.mSpriteTexture.Height, agentOneTextureData))
+                if (HelperClass.IntersectPixels(sandbagFrom, AlterEgo.mSpriteTexture.Width,
+                AlterEgo.mSpriteTexture.Height, agentOneTextureData,
+                agentOneTransform, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height, agentOneTextureData))
                 {
                     answer = false;
                 }
@@ -1620,6 +1620,7 @@ namespace GameStateManagement
                     }
                     else if (Obj.Size.Intersects(terror1Rectangle))
                     {
+                        Obj.Visible = false;
                         Terror1.Visible = false;
 
                         ScreenManager.CurrentStageStatistics._groundDefenceHits++;
@@ -1633,6 +1634,7 @@ namespace GameStateManagement
                     }
                     else if (Obj.Size.Intersects(terror2Rectangle))
                     {
+                        Obj.Visible = false;
                         Terror2.Visible = false;
 
                         ScreenManager.CurrentStageStatistics._groundDefenceHits++;
