@@ -1298,6 +1298,7 @@ namespace GameStateManagement
                     }
                     else if (missileBullet.Size.Intersects(terror1Rectangle))
                     {
+                        missileBullet.Visible = false;
                         Terror1.Visible = false;
                         player1Points = player1Points + HIT_TERROR;
                         ScreenManager.CurrentStageStatistics._groundDefenceHits++;
@@ -1308,6 +1309,7 @@ namespace GameStateManagement
                     }
                     else if (missileBullet.Size.Intersects(terror2Rectangle))
                     {
+                        missileBullet.Visible = false;
                         Terror2.Visible = false;
                         player1Points = player1Points + HIT_TERROR;
                         ScreenManager.CurrentStageStatistics._groundDefenceHits++;
