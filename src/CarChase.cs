@@ -421,6 +421,7 @@ namespace GameStateManagement
 
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 

@@ -573,6 +573,7 @@ namespace GameStateManagement
 
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 

@@ -440,6 +440,7 @@ namespace GameStateManagement
 
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 

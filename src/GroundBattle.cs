@@ -451,6 +451,7 @@ namespace GameStateManagement
         /// <summary> Unload graphics content used by the game. </summary>
         public override void UnloadContent()
         {
+            this.removeParticleSystemComponents();
             content.Unload();
         }
        

@@ -351,6 +351,7 @@ namespace GameStateManagement
         /// </summary>
         public override void UnloadContent()
         {
+            ScreenManager.Game.Components.Remove(smokeAfterGunFiring);
             content.Unload();
         }
         #endregion

@@ -261,6 +261,7 @@ namespace GameStateManagement
         /// </summary>
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
         

@@ -262,6 +262,7 @@ namespace GameStateManagement
 
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 

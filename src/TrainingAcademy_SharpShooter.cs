@@ -182,8 +182,8 @@ namespace GameStateManagement
 
         public override void UnloadContent()
         {
-            // This releases only what this screen's own content manager loaded; the particle
-            // components are removed separately.
+            removeParticleSystemComponents();
+            // This releases only what this screen's own content manager loaded.
             content.Unload();
         }
 

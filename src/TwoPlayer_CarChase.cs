@@ -551,6 +551,7 @@ namespace GameStateManagement
         /// </summary>
         public override void UnloadContent()
         {            
+            removeParticleSystemComponents();
             content.Unload();
         }
        

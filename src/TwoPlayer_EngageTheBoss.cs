@@ -727,6 +727,7 @@ namespace GameStateManagement
         /// </summary>
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 

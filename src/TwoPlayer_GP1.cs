@@ -576,6 +576,7 @@ namespace GameStateManagement
         /// </summary>
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 

@@ -606,6 +606,7 @@ namespace GameStateManagement
 
         public override void UnloadContent()
         {       
+            removeParticleSystemComponents();
             content.Unload();
         }
 

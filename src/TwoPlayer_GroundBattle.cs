@@ -585,6 +585,7 @@ namespace GameStateManagement
 
         public override void UnloadContent()
         {
+            removeParticleSystemComponents();
             content.Unload();
         }
 
