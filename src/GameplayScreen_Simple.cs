@@ -977,7 +977,7 @@ namespace GameStateManagement
                 // exceed it).
                 if (JetMissileCounter > SCROLL_STARTPOSITION_X / 20)
                 {
-                    if (JetMissileCount > 0)
+                    if (JetMissileCount > 0 && shipBullets.Exists(b => !b.Visible))
                     {
 
                         JetMissileCount -= 1;
@@ -1162,9 +1162,8 @@ namespace GameStateManagement
                 if (bullet.Visible == false)
                 {
                     bullet.tagged = false;
-                    // Spawns from a fixed offset of the gunship position; if all five pooled
-                    // bullets are in flight the shot is dropped, but a missile was already
-                    // deducted by the caller.
+                    // Spawns from a fixed offset of the gunship position. The caller deducts a
+                    // missile only when one of the five pooled bullets is free.
                     bullet.Fire(new Vector2(HelicopterGunship.Position.X + 85, HelicopterGunship.Position.Y + 15),
                                 new Vector2(600, 0),
                                 new Vector2(1.0f, 0.0f));

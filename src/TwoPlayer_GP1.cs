@@ -1323,7 +1323,7 @@ namespace GameStateManagement
                 JetMissileCounter++;
                 if (JetMissileCounter > 10)
                 {
-                    if (Jet1MissileCount > 0)
+                    if (Jet1MissileCount > 0 && shipBullets.Exists(b => !b.Visible))
                     {
                         Jet1MissileCount--;
                         ShootFireball();
@@ -1522,7 +1522,7 @@ namespace GameStateManagement
                 JetMissileCounter_Player2++;
                 if (JetMissileCounter_Player2 > 10)
                 {
-                    if (Jet2MissileCount > 0)
+                    if (Jet2MissileCount > 0 && shipBulletsTwo.Exists(b => !b.Visible))
                     {
                         Jet2MissileCount--;
                         ShootFireballTwo();

@@ -1355,7 +1355,7 @@ namespace GameStateManagement
 
                 JetMissileCounter++;
 
-                if (JetMissileCounter > 10 && Jet1MissileCount > 0)
+                if (JetMissileCounter > 10 && Jet1MissileCount > 0 && shipBullets.Exists(b => !b.Visible))
                 {   
                     //reduce the number of missiles in the jet's possession
                     Jet1MissileCount--;
@@ -1559,7 +1559,7 @@ namespace GameStateManagement
 
                 JetMissileCounter_Player2++;
 
-                if (JetMissileCounter_Player2 > 10 && Jet2MissileCount > 0)
+                if (JetMissileCounter_Player2 > 10 && Jet2MissileCount > 0 && shipBulletsTwo.Exists(b => !b.Visible))
                 {                    
                     //reduce the number of missiles in the jet's possession
                     Jet2MissileCount--;
