@@ -176,6 +176,12 @@ namespace GameStateManagement
                 // pending.
                 if (!isStorageDeviceLoadingFromThisScreen)
                 {
+                    if (ScreenManager.StorageDisk != null && ScreenManager.StorageDisk.IsConnected)
+                    {
+                        currentScreenState = ScreenState.Saving;
+                        return;
+                    }
+
                     //If a device isn't selected or connected, load another storage device
                     if ((ScreenManager.StorageDisk == null) || !ScreenManager.StorageDisk.IsConnected)
                     {

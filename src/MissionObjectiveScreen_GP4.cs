@@ -207,6 +207,12 @@ namespace GameStateManagement
                         isStorageDeviceLoadingFromThisScreen = true;
                     }
                 }
+                else if (!isStorageDeviceLoadingFromThisScreen)
+                {
+                    // A connected device is already set, so no selection is needed.
+                    currentScreenState = ScreenPhase.Saving;
+                    return;
+                }
 
                 // Nothing else happens in this phase until the selector finishes, so neither the
                 // move-on timer nor the save runs while the guide is open.

@@ -143,6 +143,13 @@ namespace GameStateManagement
                 {
                     if (!this.isStorageDeviceLoadingFromThisScreen)
                     {
+                        if (this.ScreenManager.StorageDisk != null &&
+                            this.ScreenManager.StorageDisk.IsConnected)
+                        {
+                            this.currentScreenState = cScreenState.Saving;
+                            return;
+                        }
+
                         // The selector opens only for a missing or disconnected device and only
                         // while the Guide is closed.
                         if (this.ScreenManager.StorageDisk == null ||
