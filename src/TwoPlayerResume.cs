@@ -180,12 +180,12 @@ namespace GameStateManagement
 
                         if (File.Exists(fileName))
                         {
-                            // The stream is closed only on success; if Deserialize throws, Close
-                            // is never reached.
-                            FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read);
-                            XmlSerializer serializer = new XmlSerializer(typeof(ScreenManager.PlayerProfile));
-                            playerProfile = (ScreenManager.PlayerProfile)serializer.Deserialize(stream);
-                            stream.Close();
+                            using (FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read))
+                            {
+                                XmlSerializer serializer = new XmlSerializer(typeof(ScreenManager.PlayerProfile));
+                                playerProfile = (ScreenManager.PlayerProfile)serializer.Deserialize(stream);
+                                stream.Close();
+                            }
                             return playerProfile;
                         }
                         else
