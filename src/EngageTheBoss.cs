@@ -1300,7 +1300,7 @@ namespace GameStateManagement
 
 
 
-            Matrix alterEgoMatrix = Matrix.CreateTranslation(new Vector3(-agentOrigin, 0.0f)) *
+            Matrix alterEgoMatrix = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
                                    Matrix.CreateRotationZ(agentOneAngle) *
                                    Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
 
@@ -1397,7 +1397,7 @@ namespace GameStateManagement
         {
             // Update Terrorist's missile firing bullets and check if they hit the agent
             // The followin loop will go through each terrorist missile and handle its update.
-            Matrix alterEgoMatrix = Matrix.CreateTranslation(new Vector3(-agentOrigin, 0.0f)) *
+            Matrix alterEgoMatrix = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
                                    Matrix.CreateRotationZ(agentOneAngle) *
                                    Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
 

@@ -1055,7 +1055,7 @@ namespace GameStateManagement
 
         private void updateTerrorOneFiring(GameTime theGameTime)
         {
-            Matrix agentOneTransform = Matrix.CreateTranslation(new Vector3(-agentOrigin, 0.0f)) *
+            Matrix agentOneTransform = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
                                                            Matrix.CreateRotationZ(agentOneAngle) *
                                                            Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
             Rectangle agentOneRectangle =
@@ -1151,7 +1151,7 @@ namespace GameStateManagement
 
         private void updateTerrorTwoFiring(GameTime theGameTime)
         {
-            Matrix agentOneTransform = Matrix.CreateTranslation(new Vector3(-agentOrigin, 0.0f)) *
+            Matrix agentOneTransform = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
                                                            Matrix.CreateRotationZ(agentOneAngle) *
                                                            Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
             Rectangle agentOneRectangle =
