@@ -628,10 +628,9 @@ namespace GameStateManagement
                 // after completion.
                 if (currentGameState.Equals(GameState.AssignmentInProgress))
                 {
-                    // The collision box is built from RaceCar.Origin, while the drawn car is
-                    // rotated about carTextureOrigin.
+                    // The collision box is rotated about carTextureOrigin, as the car is drawn.
                     Matrix raceCarCenter =
-                                Matrix.CreateTranslation(new Vector3(RaceCar.Origin, 0.0f)) *
+                                Matrix.CreateTranslation(new Vector3(-carTextureOrigin, 0.0f)) *
                                 Matrix.CreateRotationZ(RaceCar.Rotation) *
                                 Matrix.CreateTranslation(new Vector3(RaceCar.Position, 0.0f));
 
