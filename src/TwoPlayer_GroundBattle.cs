@@ -1674,12 +1674,12 @@ namespace GameStateManagement
             {
                 // Check for pixel content intersection with agent 2
                 if (HelperClass.IntersectPixels(newAgentTransform,
-                        Agent_One.mSpriteTexture.Width,
-                        Agent_One.mSpriteTexture.Height,
+                        AlterEgo.mSpriteTexture.Width,
+                        AlterEgo.mSpriteTexture.Height,
                         agentOneTextureData,
                         agentTwoTransform,
-                        Agent_Two.mSpriteTexture.Width,
-                        Agent_Two.mSpriteTexture.Height,
+                        AlterEgo.mSpriteTexture.Width,
+                        AlterEgo.mSpriteTexture.Height,
                         agentOneTextureData))
                 {
                     decisionFinal = false;
@@ -1690,12 +1690,12 @@ namespace GameStateManagement
                 {
                     // Check for pixel content intersection with agent 1
                     if (HelperClass.IntersectPixels(newAgentTransform,
-                            Agent_Two.mSpriteTexture.Width,
-                            Agent_Two.mSpriteTexture.Height,
+                            AlterEgo.mSpriteTexture.Width,
+                            AlterEgo.mSpriteTexture.Height,
                             agentOneTextureData,
                             agentOneTransform,
-                            Agent_One.mSpriteTexture.Width,
-                            Agent_One.mSpriteTexture.Height,
+                            AlterEgo.mSpriteTexture.Width,
+                            AlterEgo.mSpriteTexture.Height,
                             agentOneTextureData))
                     {
                         decisionFinal = false;
