@@ -919,7 +919,7 @@ namespace GameStateManagement
                 {
                          // A grenade can be thrown only when none is in flight and the count is
                          // non-zero. The count goes down once per throw.
-                         if ((player1GamePadState.IsButtonDown(Buttons.RightShoulder)) || (newKeyBoardState.IsKeyDown(Keys.Space)))
+                         if ((holdExplosion <= 0) && ((player1GamePadState.IsButtonDown(Buttons.RightShoulder)) || (newKeyBoardState.IsKeyDown(Keys.Space))))
                         {
                             if (!GrenadesInHand.Equals(0))
                             {

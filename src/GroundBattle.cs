@@ -769,7 +769,7 @@ namespace GameStateManagement
                     }
                     
                     //grenade
-                    if (!grenadeDropped &&
+                    if (!grenadeDropped && holdExplosion <= 0 &&
                         (player1GamePadState.IsButtonDown(Buttons.RightShoulder) || newKeyBoardState.IsKeyDown(Keys.Space)))
                     {
                         if (!GrenadesInHand.Equals(0))

@@ -1144,7 +1144,7 @@ namespace GameStateManagement
                     }
                 }
 
-                if ((!grenadeDropped) && (player1GamePadState.IsButtonDown(Buttons.RightShoulder)))
+                if ((!grenadeDropped) && (holdExplosion <= 0) && (player1GamePadState.IsButtonDown(Buttons.RightShoulder)))
                 {
                     if (!GrenadesInHandAgentOne.Equals(0))
                     {
@@ -1157,7 +1157,7 @@ namespace GameStateManagement
                         grenade.Fire(Agent_One.Position, grenadeSpeed, direction);
                     }
                 }
-                else if ((!grenadeDropped) && (player2GamePadState.IsButtonDown(Buttons.RightShoulder)))
+                else if ((!grenadeDropped) && (holdExplosion <= 0) && (player2GamePadState.IsButtonDown(Buttons.RightShoulder)))
                 {
                     if (!GrenadesInHandAgentTwo.Equals(0))
                     {

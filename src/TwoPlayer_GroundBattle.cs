@@ -990,7 +990,7 @@ namespace GameStateManagement
                     // Only one grenade can be in flight, shared by both agents. Player one wins if
                     // both press in the same frame, and a throw is ignored while one is in the
                     // air.
-                    if (!grenadeDropped && player1GamePadState.IsButtonDown(Buttons.RightShoulder))
+                    if (!grenadeDropped && holdExplosion <= 0 && player1GamePadState.IsButtonDown(Buttons.RightShoulder))
                     {
                         if (!GrenadesInHandAgentOne.Equals(0))
                         {
@@ -1004,7 +1004,7 @@ namespace GameStateManagement
                             grenade.Fire(Agent_One.Position, grenadeSpeed, grenadeDirection);
                         }
                     }
-                    else if (!grenadeDropped && player2GamePadState.IsButtonDown(Buttons.RightShoulder))
+                    else if (!grenadeDropped && holdExplosion <= 0 && player2GamePadState.IsButtonDown(Buttons.RightShoulder))
                     {
                         if (!GrenadesInHandAgentTwo.Equals(0))
                         {
