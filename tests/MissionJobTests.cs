@@ -242,8 +242,12 @@ namespace GameStateManagement.Tests
                 Vector2 start = Vector2.Zero;
                 game.Run(() => start = Field<Sprite>(chapter, "AgentsCar").Position);
                 game.Hold(PlayerIndex.One, Buttons.RightTrigger, Vector2.Zero, 30);
+                // Braking into reverse and letting go rolls the car back to rest on the road.
+                game.Hold(PlayerIndex.One, Buttons.LeftTrigger, Vector2.Zero, 40);
+                game.Step(200);
                 game.Run(() =>
                 {
+                    Assert.Equal(0.1f, Field<float>(chapter, "currentCarSpeed"));
                     Assert.NotEqual(start, Field<Sprite>(chapter, "AgentsCar").Position);
                     // The agent catches Ozaka's car; the chapter's own collision test captures him.
                     Field<Sprite>(chapter, "AgentsCar").Position = Field<Sprite>(chapter, "EnemyCar").Position;
@@ -393,6 +397,9 @@ namespace GameStateManagement.Tests
                     game.Hold(PlayerIndex.One, 0, new Vector2(0, -1), 2);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Length == 1 && game.ScreenManager.GetScreens()[0] is MainMenu, 120);
+                // The chapter's particle systems leave with it: only gamer services and the
+                // screen manager stay.
+                game.Run(() => Assert.Equal(2, game.Game.Components.Count));
             }
             finally
             {
