@@ -13,8 +13,8 @@ using static GameStateManagement.Tests.GameFixture;
 namespace GameStateManagement.Tests
 {
     /// <summary>
-    /// The jobs a player starts from the main menu (issue 13, jobs 2 to 9), and the Guide checks of
-    /// issue 12 that those jobs do not already make, run in the real game from the main menu.
+    /// The jobs a player starts from the main menu, and the Guide checks that those jobs do not
+    /// already make, run in the real game from the main menu.
     /// </summary>
     [Collection("Game")]
     public class MainMenuJobTests
@@ -232,7 +232,7 @@ namespace GameStateManagement.Tests
                 });
                 MainMenu menu = (MainMenu)game.Top;
                 game.NextPage(3);
-                // The first push from page 4 stops on page 5 (issue 12).
+                // The first push from page 4 stops on page 5.
                 game.NextPage(1);
                 game.Step(10);
 

@@ -174,7 +174,7 @@ namespace GameStateManagement.Tests
             game.Run(() => SetField(chapter, "currentGamePosition", (float)stageLength));
         }
 
-        // Issue 11: right after the chapter starts both agents walk right and fire until the
+        // Right after the chapter starts both agents walk right and fire until the
         // screen scrolls; then each agent is stopped by the other, and agent one by the sandbags;
         // then the game position is set to the chapter's end.
         void PlayTheAgents(GameScreen chapter, float endPosition)
