@@ -865,10 +865,10 @@ namespace GameStateManagement
                         // frame.
                         for (int i = 0; i < 5; ++i)
                         {
-                            Vector2 wherePosition = Rocket.Position;
-                            wherePosition.X += randomizer.Next(10);
-                            wherePosition.Y += randomizer.Next(10);
-                            smokeList.Add(wherePosition);
+                            Vector2 smokePosition = Rocket.Position;
+                            smokePosition.X += randomizer.Next(10);
+                            smokePosition.Y += randomizer.Next(10);
+                            smokeList.Add(smokePosition);
                         }
                     }
                 }
@@ -985,9 +985,9 @@ namespace GameStateManagement
                     Rocket.Draw(spriteBatch);
                 }
 
-                foreach (Vector2 wherePosition in smokeList)
+                foreach (Vector2 smokePosition in smokeList)
                 {
-                    spriteBatch.Draw(smokeTexture, wherePosition, null, Color.White, 0.0f, new Vector2(40, 35), 0.2f, SpriteEffects.None, 1f);
+                    spriteBatch.Draw(smokeTexture, smokePosition, null, Color.White, 0.0f, new Vector2(40, 35), 0.2f, SpriteEffects.None, 1f);
                 }
             }
 

@@ -90,9 +90,9 @@ namespace GameStateManagement
             // Look up inputs for all players.
             for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
             {
-                GamePadState keyboardState = GamePad.GetState(i);
+                GamePadState currentState = GamePad.GetState(i);
 
-                if (keyboardState.IsButtonDown(Buttons.B) || GamePad.GetState(i).IsButtonDown(Buttons.B))
+                if (currentState.IsButtonDown(Buttons.B) || GamePad.GetState(i).IsButtonDown(Buttons.B))
                 {
                     ExitScreen();
                 }

@@ -943,7 +943,7 @@ namespace GameStateManagement
                              // unless a single blast catches both terrorists at the same time.
                              if (verifyingWhetherGrenadeExpert)
                              {
-                                 bool buridsPlucked = true;
+                                 bool killedBothInSingleBurst = true;
 
                                  if (Explosion.Size.Intersects(Terror1.Size))
                                  {
@@ -951,7 +951,7 @@ namespace GameStateManagement
                                  }
                                  else
                                  {
-                                     buridsPlucked = false;
+                                     killedBothInSingleBurst = false;
                                  }
 
                                  if (Explosion.Size.Intersects(Terror2.Size))
@@ -960,10 +960,10 @@ namespace GameStateManagement
                                  }
                                  else
                                  {
-                                     buridsPlucked = false;
+                                     killedBothInSingleBurst = false;
                                  }
 
-                                 if (buridsPlucked == false)
+                                 if (killedBothInSingleBurst == false)
                                      grenadeExpert = false;
 
                                  verifyingWhetherGrenadeExpert = false;
@@ -1015,10 +1015,10 @@ namespace GameStateManagement
                         Matrix alterEgoMatrix = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
                                 Matrix.CreateRotationZ(agentOneAngle) *
                                 Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
-                        Matrix explAgentOneMatrix = Matrix.CreateTranslation(new Vector3(EnemyGrenadeExplosion.Position, 0.0f));
+                        Matrix explosionTransform = Matrix.CreateTranslation(new Vector3(EnemyGrenadeExplosion.Position, 0.0f));
 
 
-                        if (HelperClass.IntersectPixels(explAgentOneMatrix, EnemyGrenadeExplosion.mSpriteTexture.Width, EnemyGrenadeExplosion.mSpriteTexture.Height, grenadeExplosionTextureData, alterEgoMatrix, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height, agentOneTextureData))
+                        if (HelperClass.IntersectPixels(explosionTransform, EnemyGrenadeExplosion.mSpriteTexture.Width, EnemyGrenadeExplosion.mSpriteTexture.Height, grenadeExplosionTextureData, alterEgoMatrix, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height, agentOneTextureData))
                         {
                             // An enemy grenade costs 3 mobility and 5 times the normal health
                             // decrement, which is 50 health at the default of 10. Two grenades are
@@ -1051,8 +1051,8 @@ namespace GameStateManagement
                         // that heading, so the grenade flies along a curve instead of jumping
                         // straight onto the target.
                         enemyGrenadeAngle = HelperClass.TurnToFace(EnemyGrenade.Position, EnemyGhostCrossHair.Position, enemyGrenadeAngle, SpotlightTurnSpeed);
-                        Vector2 spotLightDirection = new Vector2((float)Math.Cos(enemyGrenadeAngle), (float)Math.Sin(enemyGrenadeAngle));
-                        EnemyGrenade.Position = EnemyGrenade.Position + spotLightDirection * 6f;
+                        Vector2 directionVector = new Vector2((float)Math.Cos(enemyGrenadeAngle), (float)Math.Sin(enemyGrenadeAngle));
+                        EnemyGrenade.Position = EnemyGrenade.Position + directionVector * 6f;
                     }
                 }
 

@@ -727,18 +727,18 @@ namespace GameStateManagement
                 }
 
                 // move the jet up and down, and forward until it reaches the start position
-                bool decelerate = true;
+                bool noVerticalInput = true;
                 if ((player1GamePadState.IsButtonDown(Buttons.LeftThumbstickUp)) ||
                      (newKeyBoardState.IsKeyDown(Keys.Up)))
                 {
                     HelicopterGunship.Position.Y -= 3;
-                    decelerate = false;
+                    noVerticalInput = false;
                 }
                 else if ((player1GamePadState.IsButtonDown(Buttons.LeftThumbstickDown)) || 
                     (newKeyBoardState.IsKeyDown(Keys.Down)))
                 {
                     HelicopterGunship.Position.Y += 3;
-                    decelerate = false;
+                    noVerticalInput = false;
                 }
                 if (HelicopterGunship.Position.X < SCROLL_STARTPOSITION_X)
                 {
@@ -755,7 +755,7 @@ namespace GameStateManagement
                 // at or above y 580. The clamp below bounds it by the title safe area regardless.
                 if (HelicopterGunship.Position.Y <= 580)
                 {
-                    if (decelerate)
+                    if (noVerticalInput)
                     {
                         HelicopterGunship.Position.Y += .5f;
                     }

@@ -701,17 +701,17 @@ namespace GameStateManagement
                         runDestructionSequence = false;
                     }
 
-                    bool isJetChangingElevation = true;
+                    bool noVerticalInput = true;
 
                     if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickUp) == true || newKeyBoardState.IsKeyDown(Keys.Up))
                     {
                         HelicopterGunship.Position.Y -= 3f;
-                        isJetChangingElevation = false;
+                        noVerticalInput = false;
                     }
                     else if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickDown) == true || newKeyBoardState.IsKeyDown(Keys.Down))
                     {
                         HelicopterGunship.Position.Y += 3f;
-                        isJetChangingElevation = false;
+                        noVerticalInput = false;
                     }
 
                     if (HelicopterGunship.Position.X < SCROLL_STARTPOSITION_X)
@@ -726,7 +726,7 @@ namespace GameStateManagement
                     // Without vertical input the gunship sinks slowly, 0.2 pixels per frame.
                     if(HelicopterGunship.Position.Y <= 580)
                     {
-                        if (isJetChangingElevation == true)
+                        if (noVerticalInput == true)
                         {
                             HelicopterGunship.Position.Y += 0.2f;
                         }

@@ -320,27 +320,27 @@ namespace GameStateManagement
             traineeAdviceBgRectangle = new Rectangle(0, vp.TitleSafeArea.Bottom - 80, vp.Width, 60);
 
            
-            Fireball fboutB0 = new Fireball();
-            fboutB0.LoadContent(content, "Bullets");
+            Fireball agentBullet0 = new Fireball();
+            agentBullet0.LoadContent(content, "Bullets");
             // Player bullets get a life of 500, half of the 1000 given to enemy bullets when they
             // respawn.
-            fboutB0._fireBall_Life = 500;
-            agentOneBullets.Add(fboutB0);
+            agentBullet0._fireBall_Life = 500;
+            agentOneBullets.Add(agentBullet0);
 
-            Fireball fboutB1 = new Fireball();
-            fboutB1.LoadContent(content, "Bullets");
-            fboutB1._fireBall_Life = 500;
-            agentOneBullets.Add(fboutB1);
+            Fireball agentBullet1 = new Fireball();
+            agentBullet1.LoadContent(content, "Bullets");
+            agentBullet1._fireBall_Life = 500;
+            agentOneBullets.Add(agentBullet1);
 
-            Fireball fboutB2 = new Fireball();
-            fboutB2.LoadContent(content, "Bullets");
-            fboutB2._fireBall_Life = 500;
-            agentOneBullets.Add(fboutB2);
+            Fireball agentBullet2 = new Fireball();
+            agentBullet2.LoadContent(content, "Bullets");
+            agentBullet2._fireBall_Life = 500;
+            agentOneBullets.Add(agentBullet2);
 
-            Fireball fboutB3 = new Fireball();
-            fboutB3.LoadContent(content, "Bullets");
-            fboutB3._fireBall_Life = 500;
-            agentOneBullets.Add(fboutB3);
+            Fireball agentBullet3 = new Fireball();
+            agentBullet3.LoadContent(content, "Bullets");
+            agentBullet3._fireBall_Life = 500;
+            agentOneBullets.Add(agentBullet3);
 
 
 
@@ -762,7 +762,7 @@ namespace GameStateManagement
                   Matrix.CreateRotationZ(agentOneAngle) *
                   Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
 
-            Rectangle alterEgoReactangle = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height), alterEgoTransform);
+            Rectangle alterEgoRectangle = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height), alterEgoTransform);
 
             foreach (Fireball fb in terror1Bullets)
             { // Is it a new or old bullet
@@ -785,7 +785,7 @@ namespace GameStateManagement
                     {
                         fb.Visible = false;
                     }
-                    else if (bulletRectangle.Intersects(alterEgoReactangle))
+                    else if (bulletRectangle.Intersects(alterEgoRectangle))
                     {
                         // get the geometric overlap
                         if (HelperClass.IntersectPixels(bulletTransform, fb.mSpriteTexture.Width, fb.mSpriteTexture.Height, bulletTextureData,
@@ -976,10 +976,10 @@ namespace GameStateManagement
         private void restartAssignment()
         {
             // make all the Agent's bullets invisible
-            foreach (Fireball bullets in agentOneBullets)
+            foreach (Fireball bullet in agentOneBullets)
             {
 
-                bullets.Visible = false;
+                bullet.Visible = false;
             }
 
            // Only player bullets are hidden; enemy bullets in flight and the respawn counter carry

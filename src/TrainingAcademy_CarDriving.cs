@@ -629,13 +629,13 @@ namespace GameStateManagement
                 if (currentGameState.Equals(GameState.AssignmentInProgress))
                 {
                     // The collision box is rotated about carTextureOrigin, as the car is drawn.
-                    Matrix raceCarCenter =
+                    Matrix raceCarTransform =
                                 Matrix.CreateTranslation(new Vector3(-carTextureOrigin, 0.0f)) *
                                 Matrix.CreateRotationZ(RaceCar.Rotation) *
                                 Matrix.CreateTranslation(new Vector3(RaceCar.Position, 0.0f));
 
                     // Expand racecar to a box
-                    Rectangle raceCarBoundingBox = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, RaceCar.mSpriteTexture.Width, RaceCar.mSpriteTexture.Height), raceCarCenter);
+                    Rectangle raceCarBoundingBox = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, RaceCar.mSpriteTexture.Width, RaceCar.mSpriteTexture.Height), raceCarTransform);
 
                         
 

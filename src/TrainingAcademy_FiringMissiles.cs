@@ -510,17 +510,17 @@ namespace GameStateManagement
                     runDestructionSequence = false;
                 }
 
-                bool dontIgnore = true;
+                bool noVerticalInput = true;
                 //  Press Up to go up, Down to go down
                 if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickUp) || newKeyBoardState.IsKeyDown(Keys.Up))
                 {
                     HelicopterGunship.Position.Y -= 3;
-                    dontIgnore = false;
+                    noVerticalInput = false;
                 }
                 else if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickDown) || newKeyBoardState.IsKeyDown(Keys.Down))
                 {
                     HelicopterGunship.Position.Y += 3;
-                    dontIgnore = false;
+                    noVerticalInput = false;
                 }
                 //  Don't let the ship leave the screen to the top or bottom
                 HelicopterGunship.Position.Y = MathHelper.Clamp(HelicopterGunship.Position.Y, vp.TitleSafeArea.Top, vp.TitleSafeArea.Bottom - 10);
@@ -537,7 +537,7 @@ namespace GameStateManagement
 
                 if (HelicopterGunship.Position.Y <= 580)
                 {
-                    if (dontIgnore)
+                    if (noVerticalInput)
                         HelicopterGunship.Position.Y += .5f;
                 }
 

@@ -390,13 +390,13 @@ namespace GameStateManagement
                     {
                         // Movement vector with the stick's X negated. Subtracting it below moves
                         // the agent along the stick, with screen Y pointing down.
-                        float cohortAngle = (float)Math.Atan2(player1GamePadState.ThumbSticks.Left.Y, -player1GamePadState.ThumbSticks.Left.X);
+                        float moveAngle = (float)Math.Atan2(player1GamePadState.ThumbSticks.Left.Y, -player1GamePadState.ThumbSticks.Left.X);
                         // Stick Y points up but screen Y points down, so Y is negated to face the
                         // agent where the stick points.
                         agentOneAngle = (float)Math.Atan2(-player1GamePadState.ThumbSticks.Left.Y, player1GamePadState.ThumbSticks.Left.X);
 
                         ScrollSpeed = new Vector2((float)4.5, (float)4.5);
-                        ScrollDirection = new Vector2((float)Math.Cos(cohortAngle), (float)Math.Sin(cohortAngle));
+                        ScrollDirection = new Vector2((float)Math.Cos(moveAngle), (float)Math.Sin(moveAngle));
                         Agent_One.Position -= ScrollDirection * ScrollSpeed;
                         // Clamping keeps the agent's origin inside the title-safe area; the sprite
                         // itself can still overhang the edge.

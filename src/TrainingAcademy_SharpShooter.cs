@@ -324,8 +324,8 @@ namespace GameStateManagement
                     // Negating X before Atan2 makes the direction vector point opposite to the
                     // stick, which is why the position is then reduced by agentMovebySpeed instead
                     // of increased.
-                    float moveRightAngle = (float)Math.Atan2(player1GamePadState.ThumbSticks.Left.Y, -player1GamePadState.ThumbSticks.Left.X);
-                    agentMoveDirection = new Vector2((float)Math.Cos(moveRightAngle), (float)Math.Sin(moveRightAngle));
+                    float moveAngle = (float)Math.Atan2(player1GamePadState.ThumbSticks.Left.Y, -player1GamePadState.ThumbSticks.Left.X);
+                    agentMoveDirection = new Vector2((float)Math.Cos(moveAngle), (float)Math.Sin(moveAngle));
                     agentMovebySpeed = agentMoveSpeed * agentMoveDirection * 1.1f;
                     // Moving also points the agent along the left stick; a right-stick input later
                     // in the same frame overrides this angle.
@@ -451,12 +451,12 @@ namespace GameStateManagement
         /// </summary>
         private void ShootFireball(Sprite agent, float agentAngle)
         {
-            Vector2 fireballAngle = new Vector2((float)Math.Cos(agentAngle), (float)Math.Sin(agentAngle));
-            foreach (Fireball bullets in agentOneBullets)
+            Vector2 fireballDirection = new Vector2((float)Math.Cos(agentAngle), (float)Math.Sin(agentAngle));
+            foreach (Fireball bullet in agentOneBullets)
             {
-                if (!bullets.Visible)
+                if (!bullet.Visible)
                 {
-                    bullets.Fire(agent.Position, agentBulletSpeed, fireballAngle);
+                    bullet.Fire(agent.Position, agentBulletSpeed, fireballDirection);
                     break;
                 }
             }

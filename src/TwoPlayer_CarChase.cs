@@ -1159,8 +1159,8 @@ namespace GameStateManagement
                     // The enemy turns at most 0.025 radians per frame towards its target, then
                     // moves along its heading.
                     carAngle = HelperClass.TurnToFace(EnemyCar.Position,carMoveToPosition, carAngle, 0.025f);
-                    Vector2 i = new Vector2((float)Math.Cos(carAngle), (float) Math.Sin(carAngle));
-                    EnemyCar.Position += i * OzCarSpeedCounter;
+                    Vector2 sDir = new Vector2((float)Math.Cos(carAngle), (float) Math.Sin(carAngle));
+                    EnemyCar.Position += sDir * OzCarSpeedCounter;
                     EnemyCar.Update(gameTime, Vector2.Zero, Vector2.Zero);
                     // A waypoint counts as reached within 15 pixels. The next one is fetched right
                     // away.

@@ -1473,17 +1473,17 @@ namespace GameStateManagement
 
             // Set transform for the agent's substitute sprite at the new position
             AlterEgo.Position = newPosition;
-            Matrix sandbagFrom = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
+            Matrix newAgentTransform = Matrix.CreateTranslation(new Vector3(-alterEgoOrigin, 0.0f)) *
                                Matrix.CreateRotationZ(agentAngle) *
                 Matrix.CreateTranslation(new Vector3(AlterEgo.Position, 0.0f));
-            Rectangle tempSandbagRectangle = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, AlterEgo.mSpriteTexture.Width,
+            Rectangle newAgentRectangle = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, AlterEgo.mSpriteTexture.Width,
                                                  AlterEgo.mSpriteTexture.Height),
-                                       sandbagFrom);
+                                       newAgentTransform);
             // Calculate pixel collision with sand bags
             
-            if (tempSandbagRectangle.Intersects(sandbagRectangle))
+            if (newAgentRectangle.Intersects(sandbagRectangle))
             {
-                if (HelperClass.IntersectPixels(sandbagFrom, AlterEgo.mSpriteTexture.Width,
+                if (HelperClass.IntersectPixels(newAgentTransform, AlterEgo.mSpriteTexture.Width,
                                 AlterEgo.mSpriteTexture.Height, agentOneTextureData,
                                 sandbagTransform, Sandbags1.mSpriteTexture.Width, Sandbags1.mSpriteTexture.Height, sandbagTextureData))
                 {
@@ -1494,20 +1494,20 @@ namespace GameStateManagement
             // Check if agent1 is preventing agent2 from crossing the threshold
             // and vice versa
 
-            if (agentOneProbed && (tempSandbagRectangle.Intersects(AgentTwoRectangle)))
+            if (agentOneProbed && (newAgentRectangle.Intersects(AgentTwoRectangle)))
             {
                 // Both sides use the AlterEgo texture data, so both agents collide with the same
                 // outline.
-                if (HelperClass.IntersectPixels(sandbagFrom, AlterEgo.mSpriteTexture.Width,
+                if (HelperClass.IntersectPixels(newAgentTransform, AlterEgo.mSpriteTexture.Width,
                 AlterEgo.mSpriteTexture.Height, agentOneTextureData,
                 agentTwoTransform, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height, agentOneTextureData))
                 {
                     answer = false;
                 }
             }
-            else if (!agentOneProbed && (tempSandbagRectangle.Intersects(AgentOneRectangle)))
+            else if (!agentOneProbed && (newAgentRectangle.Intersects(AgentOneRectangle)))
             {
-                if (HelperClass.IntersectPixels(sandbagFrom, AlterEgo.mSpriteTexture.Width,
+                if (HelperClass.IntersectPixels(newAgentTransform, AlterEgo.mSpriteTexture.Width,
                 AlterEgo.mSpriteTexture.Height, agentOneTextureData,
                 agentOneTransform, AlterEgo.mSpriteTexture.Width, AlterEgo.mSpriteTexture.Height, agentOneTextureData))
                 {

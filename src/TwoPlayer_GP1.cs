@@ -914,19 +914,19 @@ namespace GameStateManagement
                     runDestructionSequence_Two = false;
                 }
 
-                bool update = true;
+                bool noVerticalInput = true;
 
                 if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickUp))
                 {
                     HelicopterGunship.Position.Y -= 3.0f;
 
-                    update = false;
+                    noVerticalInput = false;
                 }
                 else if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickDown))
                 {
                     HelicopterGunship.Position.Y += 3.0f;
 
-                    update = false;
+                    noVerticalInput = false;
                 }
 
                 // Until a jet reaches X 200 it moves itself right, 3 px per frame, and the world
@@ -944,7 +944,7 @@ namespace GameStateManagement
                 // above Y 580.
                 if (HelicopterGunship.Position.Y <= 580)
                 {
-                    if (update)
+                    if (noVerticalInput)
                     {
                         HelicopterGunship.Position.Y += 0.2f;
                     }
@@ -953,19 +953,19 @@ namespace GameStateManagement
                 // Keeps each jet inside the title-safe area, with a 10 px margin at the bottom.
                 HelicopterGunship.Position.Y = MathHelper.Clamp(HelicopterGunship.Position.Y, vp.TitleSafeArea.Top, vp.TitleSafeArea.Bottom - 10);
 
-                update = true;
+                noVerticalInput = true;
 
                 if (player2GamePadState.IsButtonDown(Buttons.LeftThumbstickUp))
                 {
                     HelicopterGunship2.Position.Y -= 3.0f;
 
-                    update = false;
+                    noVerticalInput = false;
                 }
                 else if (player2GamePadState.IsButtonDown(Buttons.LeftThumbstickDown))
                 {
                     HelicopterGunship2.Position.Y += 3.0f;
 
-                    update = false;
+                    noVerticalInput = false;
                 }
 
                 if (HelicopterGunship2.Position.X < 200)
@@ -979,7 +979,7 @@ namespace GameStateManagement
                 }
                 if (HelicopterGunship2.Position.Y <= 580)
                 {
-                    if (update)
+                    if (noVerticalInput)
                     {
                         HelicopterGunship2.Position.Y += 0.2f;
                     }

@@ -946,16 +946,16 @@ namespace GameStateManagement
 
 
                 //move the Helicopters positions
-                bool positionUpdate = true;
+                bool noVerticalInput = true;
                 if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickUp))
                 {
                     HelicopterGunship.Position.Y -= 3f;
-                    positionUpdate = false;
+                    noVerticalInput = false;
                 }
                 else if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickDown))
                 {
                     HelicopterGunship.Position.Y += 3f;
-                    positionUpdate = false;
+                    noVerticalInput = false;
                 }
 
                 //check the left thumbstick for forward movement
@@ -970,7 +970,7 @@ namespace GameStateManagement
 
                 //drift downwards, unless the stick is being pressed
                 if (HelicopterGunship.Position.Y <= 580){
-                    if (positionUpdate)
+                    if (noVerticalInput)
                         HelicopterGunship.Position.Y += 0.2f;
                 }
 
@@ -981,18 +981,18 @@ namespace GameStateManagement
 
 
                 //move the Helicopters positions
-                positionUpdate = true;
+                noVerticalInput = true;
                 // For player two, up and down are checked separately, so holding both cancels the
                 // move and still stops the drift.
                 if (player2GamePadState.IsButtonDown(Buttons.LeftThumbstickUp))
                 {
                     HelicopterGunship2.Position.Y -= 3f;
-                    positionUpdate = false;
+                    noVerticalInput = false;
                 }
                 if (player2GamePadState.IsButtonDown(Buttons.LeftThumbstickDown))
                 {
                     HelicopterGunship2.Position.Y += 3f;
-                    positionUpdate = false;
+                    noVerticalInput = false;
                 }
 
                 //check the left thumbstick for forward movement
@@ -1008,7 +1008,7 @@ namespace GameStateManagement
                 //drift downwards, unless the stick is being pressed
                 if (HelicopterGunship2.Position.Y <= 580)
                 {
-                    if (positionUpdate)
+                    if (noVerticalInput)
                         HelicopterGunship2.Position.Y += 0.2f;
                 }
 
