@@ -1318,8 +1318,6 @@ namespace GameStateManagement
 
                     Matrix missileMatrix = Matrix.CreateTranslation(new Vector3(terrorBullet.Position, 0.0f));
 
-                    Rectangle missileRectangle = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, terrorBullet.mSpriteTexture.Width, terrorBullet.mSpriteTexture.Height), missileMatrix);
-
 
                     // Sandbags absorb enemy fire before any check against the agent, so sheltering
                     // behind them blocks the hit.
@@ -1411,8 +1409,6 @@ namespace GameStateManagement
                     terrorBullet.Update(theGameTime);
 
                     Matrix missileMatrix = Matrix.CreateTranslation(new Vector3(terrorBullet.Position, 0.0f));
-
-                    Rectangle missileRectangle = HelperClass.CalculateBoundingRectangle(new Rectangle(0, 0, terrorBullet.mSpriteTexture.Width, terrorBullet.mSpriteTexture.Height), missileMatrix);
 
 
                     if (terrorBullet.Size.Intersects(sandbagRectangle) || terrorBullet.Size.Intersects(sandbag2Rectangle))

@@ -876,7 +876,6 @@ namespace GameStateManagement
             }
             catch (Exception ex)
             {
-                string str = ex.Message;
                 // "throw ex" resets the stack trace to this line. The caller only cares that
                 // loading failed.
                 throw ex;

@@ -199,8 +199,6 @@ namespace GameStateManagement
 
             spriteBatch = ScreenManager.SpriteBatch;
 
-            Viewport vp = ScreenManager.GraphicsDevice.Viewport;
-
             ControllerButtons3 = new Sprite();
             ControllerButtons3.Scale = 1f;
             ControllerButtons3.LoadContent(content, "ControllerButtons3");
@@ -453,7 +451,6 @@ namespace GameStateManagement
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            SpriteFont font = ScreenManager.Font;
 
             spriteBatch.Begin();
             MedalSheet.Draw(spriteBatch);

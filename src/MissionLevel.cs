@@ -235,7 +235,6 @@ namespace GameStateManagement
 
         public override void Draw(GameTime gameTime)
         {
-            SpriteFont font = ScreenManager.Font;
 
             spriteBatch.Begin();
 

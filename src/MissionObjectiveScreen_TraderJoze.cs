@@ -96,9 +96,6 @@ namespace GameStateManagement
             ControllerButtons.Scale = 1f;
             ControllerButtons.LoadContent(content, "ControllerButtons1");
 
-            //Get the viewport to do some calculations
-            Viewport viewPort = ScreenManager.GraphicsDevice.Viewport;
-
             // Resets elapsed time so the time spent loading content is not treated as a long
             // frame.
             ScreenManager.Game.ResetElapsedTime();

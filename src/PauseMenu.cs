@@ -313,8 +313,6 @@ namespace GameStateManagement
         public override void Draw(GameTime gameTime)
         {
 
-            SpriteFont font = ScreenManager.Font;
-
 
             // Draw the background rectangle.
             spriteBatch.Begin();

@@ -111,7 +111,6 @@ namespace GameStateManagement
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
 
             activeController = ScreenManager.ActiveControllers[0];
-            Viewport vp = ScreenManager.GraphicsDevice.Viewport;
             ControllerButtons3 = new Sprite();
             ControllerButtons3.Scale = 1;
             ControllerButtons3.LoadContent(content, "ControllerButtons3");
@@ -196,8 +195,6 @@ namespace GameStateManagement
 
         public override void Draw(GameTime gameTime)
         {
-
-            SpriteFont font = ScreenManager.Font;
 
             spriteBatch.Begin();
             Background.Draw(spriteBatch);

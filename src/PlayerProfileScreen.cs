@@ -1052,9 +1052,8 @@ namespace GameStateManagement
                         }
                     }
                     // Non-human readable explanation.
-                    catch (System.Exception inner)
+                    catch (System.Exception)
                     {
-                        inner.Message.ToString();
                     }
                 }
             }

@@ -72,8 +72,6 @@ namespace GameStateManagement
                         // This resets the flag set above, so a file that exists but cannot be read
                         // is reported as not found.
                         savedGameFound = false;
-                        String e = exp.Message;
-
                         // Pass the exception along.
                         throw exp;
                     }       
@@ -126,9 +124,8 @@ namespace GameStateManagement
                         serializer.Serialize(fileStream, missionStats);
                         fileStream.Close();
                     }
-                    catch (Exception exp)
+                    catch (Exception)
                     {
-                        String e = exp.Message;
                     }
                 }
             }
@@ -174,9 +171,8 @@ namespace GameStateManagement
                         serializer.Serialize(fileStream, missionStats);
                         fileStream.Close();
                     }
-                    catch (Exception exp)
+                    catch (Exception)
                     {
-                        String e = exp.Message;
                     }
                 }
             }
@@ -219,9 +215,8 @@ namespace GameStateManagement
                             File.Delete(profileFilename);
                         
                     }
-                    catch (Exception exp)
+                    catch (Exception)
                     {
-                        String e = exp.Message;
                     }
                 }
             }
@@ -270,9 +265,8 @@ namespace GameStateManagement
                         serializer.Serialize(fileStream, playerProfile);
                         fileStream.Close();
                     }
-                    catch (Exception exp)
+                    catch (Exception)
                     {
-                        String e = exp.Message;
                     }
                 }
             }

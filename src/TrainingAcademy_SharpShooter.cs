@@ -332,7 +332,7 @@ namespace GameStateManagement
                     agentOneAngle = (float)Math.Atan2(-player1GamePadState.ThumbSticks.Left.Y, player1GamePadState.ThumbSticks.Left.X);
                     // The position is only clamped to the title-safe area here, so holding the
                     // stick against an edge keeps the agent on screen.
-                    Agent_One.Position = Agent_One.Position = Agent_One.Position - agentMovebySpeed;
+                    Agent_One.Position -= agentMovebySpeed;
                     Agent_One.Position.X = MathHelper.Clamp(Agent_One.Position.X, vp.TitleSafeArea.Left, vp.TitleSafeArea.Right);
                     Agent_One.Position.Y = MathHelper.Clamp(Agent_One.Position.Y, vp.TitleSafeArea.Top, vp.TitleSafeArea.Bottom);
                     Agent_One.Update(gameTime, Vector2.Zero, Vector2.Zero);
@@ -399,7 +399,6 @@ namespace GameStateManagement
                 if (aBullet.Visible == true)
                 {
                     aBullet.Update(theGameTime);
-                    Matrix fireballToWorld = Matrix.CreateTranslation(new Vector3(aBullet.Position, 0));
                     Rectangle fireballRectangle = new Rectangle((int)aBullet.Position.X, (int)aBullet.Position.Y,
                             aBullet.mSpriteTexture.Width, aBullet.mSpriteTexture.Height);
                     // A hit hides the bullet and moves it to the origin so that it can be fired

@@ -193,7 +193,6 @@ namespace GameStateManagement
                     }
                     catch (Exception e)
                     {
-                        string errorMsg = e.Message;
                         // Rethrown to the outer catch, which swallows it, so the caller gets the
                         // new profile created above.
                         throw e;

@@ -876,9 +876,7 @@ namespace GameStateManagement
                     }
 
                     elapsedSeconds2 = (int)gameTime.TotalGameTime.TotalSeconds;
-                    int withInTimeFrame2 = elapsedSeconds2 - entryTime;
-
-                    if (withInTimeFrame2 > this.ScreenManager.ChapterNameDisplayTime)
+                    if (elapsedSeconds2 - entryTime > this.ScreenManager.ChapterNameDisplayTime)
                     {
                         timeToRemoveChapterName = true;
                     }
