@@ -379,7 +379,7 @@ namespace GameStateManagement
             projection = Matrix.CreatePerspectiveFieldOfView(
                 MathHelper.ToRadians(45.0f), vp.AspectRatio, 0.01f, 200.0f);
 
-            Matrix cameraTarget = Matrix.CreateLookAt(new Vector3(0f, 0f, 6f), new Vector3(0f, 1f, 0f), Vector3.Up);
+            Matrix cameraTarget = Matrix.CreateLookAt(new Vector3(0f, 0f, CameraDefaultDistance), new Vector3(0f, 1f, 0f), Vector3.Up);
             view = Matrix.CreateRotationY(MathHelper.ToRadians(CameraDefaultRotation)) *
                 Matrix.CreateRotationX(MathHelper.ToRadians(CameraDefaultArc)) * cameraTarget;
 

@@ -164,7 +164,7 @@ namespace GameStateManagement
         private float grenadeAngle;
         private float enemyGrenadeAngle;
 
-        private int mobilityBarStrength = 5;
+        private int mobilityBarStrength = mobilityBarMaxStrength;
         private float agentXClampValue;
         int TopRightGuage_XPosition;
         int TopRightGuagePrompt_XPosition;
@@ -740,7 +740,7 @@ namespace GameStateManagement
 
 
                 // Restore mobility gradually
-                if (mobilityBarStrength < 5)
+                if (mobilityBarStrength < mobilityBarMaxStrength)
                 {
                     // The cast truncates, so more than one whole second must pass since the last
                     // hit or refill, which in practice means about two seconds per point of
@@ -1075,7 +1075,7 @@ namespace GameStateManagement
                 else
                 {
                     // Bring the terrorist back
-                    Terror1.Position = new Vector2(vp.Width + 1000 * (float)random.NextDouble(),
+                    Terror1.Position = new Vector2(vp.Width + TERROR_GAP * (float)random.NextDouble(),
                                          vp.TitleSafeArea.Top + ((vp.TitleSafeArea.Bottom - vp.TitleSafeArea.Top - HIT_FACILITY) * (float)random.NextDouble()));
                     Terror1.Visible = true;
                 }
@@ -1097,7 +1097,7 @@ namespace GameStateManagement
                 else if (!Terror2.Visible)
                 {
                     // Bring the terrorist back
-                    Terror2.Position = new Vector2(vp.Width + 1000 * (float)random.NextDouble(),
+                    Terror2.Position = new Vector2(vp.Width + TERROR_GAP * (float)random.NextDouble(),
                                          vp.TitleSafeArea.Top + ((vp.TitleSafeArea.Bottom - vp.TitleSafeArea.Top - HIT_FACILITY) * (float)random.NextDouble()));
                     Terror2.Visible = true;
                 }
@@ -1107,7 +1107,7 @@ namespace GameStateManagement
 
                 // Hits subtract from strength without a floor, so it can go below 1 here. The
                 // clamp keeps it in 1..5 so the meter frame row in Draw stays inside the texture.
-                mobilityBarStrength = (int)MathHelper.Clamp((float)mobilityBarStrength, 1f, 5f);
+                mobilityBarStrength = (int)MathHelper.Clamp((float)mobilityBarStrength, 1f, mobilityBarMaxStrength);
 
                 // make current keyboard state as previous keyboard state.
                 // Next time, when the fucntion is called, these will be used to make decisions        
@@ -1684,7 +1684,7 @@ namespace GameStateManagement
             BackgroundDesertScene3.Position = new Vector2(BackgroundDesertScene2.Position.X + BackgroundDesertScene2.Size.Width, 0f);
 
 
-            mobilityBarStrength = 5;
+            mobilityBarStrength = mobilityBarMaxStrength;
 
 
             grenadeExpert = true;

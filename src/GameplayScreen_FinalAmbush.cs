@@ -791,7 +791,7 @@ namespace GameStateManagement
                 }
                 else
                 {
-                    GroundDefence.Position = new Vector2(vp.Width + (1000 * (float)random.NextDouble()),
+                    GroundDefence.Position = new Vector2(vp.Width + (GROUNDDEFENCE_GAP * (float)random.NextDouble()),
                                                      vp.TitleSafeArea.Top + (vp.TitleSafeArea.Bottom - vp.TitleSafeArea.Top - 50) * (float)random.NextDouble());
                     GroundDefence.Visible = true;
 

@@ -893,10 +893,10 @@ namespace GameStateManagement
                                 controllerButtonsYOffset = 0;
                             }
                             break;
-                        case 15:
+                        case INCREASE_BULLETSPEED_LEVEL1:
                             Terror_BulletFiringSpeed = new Vector2(750, 750) + ScreenManager.AdditionalTerrorBoost;
                             break;
-                        case 25:
+                        case INCREASE_BULLETSPEED_LEVEL2:
                             Terror_BulletFiringSpeed = new Vector2(850, 850) + ScreenManager.AdditionalTerrorBoost;
                             break;
                         // Setting MissionAccomplished before moving on makes later Updates return

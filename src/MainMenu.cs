@@ -424,7 +424,7 @@ namespace GameStateManagement
                             .01f, 200);
 
             Matrix cameraLookAtMatrix = Matrix.CreateLookAt(
-                            new Vector3(0, 0, 6), // position of the camera
+                            new Vector3(0, 0, CameraDefaultDistance), // position of the camera
                             new Vector3(0, 1, 0), // target camera is looking at
                             Vector3.Up);
             view = Matrix.CreateRotationY(MathHelper.ToRadians(CameraDefaultRotation)) *

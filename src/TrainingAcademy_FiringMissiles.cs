@@ -414,7 +414,7 @@ namespace GameStateManagement
 
                 bool scrolledRight = false;
                 // Right key moves ship right and the background left
-                if (HelicopterGunship.Position.X >= 200)
+                if (HelicopterGunship.Position.X >= SCROLL_STARTPOSITION_X)
                 {
                     if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickRight) || newKeyBoardState.IsKeyDown(Keys.Right))
                     {
@@ -526,7 +526,7 @@ namespace GameStateManagement
                 HelicopterGunship.Position.Y = MathHelper.Clamp(HelicopterGunship.Position.Y, vp.TitleSafeArea.Top, vp.TitleSafeArea.Bottom - 10);
 
                 //Shift the ship right
-                if (HelicopterGunship.Position.X < 200)
+                if (HelicopterGunship.Position.X < SCROLL_STARTPOSITION_X)
                 {
                     if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickRight) || newKeyBoardState.IsKeyDown(Keys.Right))
                     {

@@ -757,8 +757,8 @@ namespace GameStateManagement
 
                 // The world scrolls only when a jet that has reached X 200 is pushed right. Either
                 // player can drive the scroll for both.
-                if ((HelicopterGunship.Position.X >= 200) && player1GamePadState.IsButtonDown(Buttons.LeftThumbstickRight)
-                    || ((HelicopterGunship2.Position.X >= 200) && player2GamePadState.IsButtonDown(Buttons.LeftThumbstickRight)))
+                if ((HelicopterGunship.Position.X >= SCROLL_STARTPOSITION_X) && player1GamePadState.IsButtonDown(Buttons.LeftThumbstickRight)
+                    || ((HelicopterGunship2.Position.X >= SCROLL_STARTPOSITION_X) && player2GamePadState.IsButtonDown(Buttons.LeftThumbstickRight)))
                 {
                     // Scroll speed is 300 px per second scaled by frame time. At 60 frames per
                     // second the world moves 5 px left per frame.
@@ -931,7 +931,7 @@ namespace GameStateManagement
 
                 // Until a jet reaches X 200 it moves itself right, 3 px per frame, and the world
                 // stays still. After that, pushing right scrolls the world instead.
-                if (HelicopterGunship.Position.X < 200)
+                if (HelicopterGunship.Position.X < SCROLL_STARTPOSITION_X)
                 {
                     if (player1GamePadState.IsButtonDown(Buttons.LeftThumbstickRight))
                     {
@@ -968,7 +968,7 @@ namespace GameStateManagement
                     noVerticalInput = false;
                 }
 
-                if (HelicopterGunship2.Position.X < 200)
+                if (HelicopterGunship2.Position.X < SCROLL_STARTPOSITION_X)
                 {
                     if (player2GamePadState.IsButtonDown(Buttons.LeftThumbstickRight))
                     {

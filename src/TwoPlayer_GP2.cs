@@ -818,7 +818,7 @@ namespace GameStateManagement
                     // After the stick is released the scroll keeps going and slows down; the meter
                     // starts at 1.25 times the normal speed.
                     this.deccelerateShip = true;
-                    this.deccelMeter = 1.25f;
+                    this.deccelMeter = SCROLLSCALE;
 
                     // Stage progress grows by 0.01 for each scrolling update. The stage ends when
                     // it reaches the stage length set in the screen manager.
@@ -850,7 +850,7 @@ namespace GameStateManagement
                     if (this.deccelMeter <= 0f)
                     {
                         this.deccelerateShip = false;
-                        this.deccelMeter = 1.25f;
+                        this.deccelMeter = SCROLLSCALE;
                     }
 
                     this.currentGamePosition += 0.01f;
@@ -1051,7 +1051,7 @@ namespace GameStateManagement
                 {
                     // A hidden artillery is placed again within 300 pixels past the right edge on
                     // the very next update.
-                    GroundDefence.Position = new Vector2(vp.Width + 300 * (float)random.NextDouble(), vp.TitleSafeArea.Top + (vp.TitleSafeArea.Bottom - vp.TitleSafeArea.Top - 50) * (float)random.NextDouble());
+                    GroundDefence.Position = new Vector2(vp.Width + GROUNDDEFENCE_GAP * (float)random.NextDouble(), vp.TitleSafeArea.Top + (vp.TitleSafeArea.Bottom - vp.TitleSafeArea.Top - 50) * (float)random.NextDouble());
                     GroundDefence.Visible = true;
                 }
 
@@ -2160,7 +2160,7 @@ namespace GameStateManagement
             this.player1Points = this.ScreenManager.PointsEarned;
             this.player1PointsRunning = player1Points;
 
-            this.deccelMeter = 1.25f;
+            this.deccelMeter = SCROLLSCALE;
 
             this.currentGameState = GameState.MissionInProgress;
 

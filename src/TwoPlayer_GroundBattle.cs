@@ -1093,7 +1093,7 @@ namespace GameStateManagement
                         // A hidden terror respawns at once ahead of the screen. X is between the
                         // viewport width and 1000 px beyond it. Y is in the title-safe band, kept
                         // 150 px clear of the bottom.
-                        Terror1.Position = new Vector2(vp.Width + 1000 * (float)(random.NextDouble()),
+                        Terror1.Position = new Vector2(vp.Width + TERROR_GAP * (float)(random.NextDouble()),
                                             vp.TitleSafeArea.Top + (vp.TitleSafeArea.Bottom - vp.TitleSafeArea.Top - 150) *
                                                 (float)(random.NextDouble()));
                         Terror1.Visible = true;
@@ -1118,7 +1118,7 @@ namespace GameStateManagement
                     }
                     else
                     {
-                        Terror2.Position = new Vector2(vp.Width + 1000 * (float)(random.NextDouble()),
+                        Terror2.Position = new Vector2(vp.Width + TERROR_GAP * (float)(random.NextDouble()),
                                             vp.TitleSafeArea.Top + (vp.TitleSafeArea.Bottom - vp.TitleSafeArea.Top - 150) *
                                                 (float)(random.NextDouble()));
                         Terror2.Visible = true;
@@ -1173,7 +1173,7 @@ namespace GameStateManagement
                             // added on top each time.
                             Terror_BulletFiringSpeed = new Vector2(750.0f, 750.0f) + ScreenManager.AdditionalTerrorBoost;
                             break;
-                        case 20:
+                        case INCREASE_BULLETSPEED_LEVEL2:
                             Terror_BulletFiringSpeed = new Vector2(850.0f, 850.0f) + ScreenManager.AdditionalTerrorBoost;
                             break;
                         // Reaching 35 ends the level. The state changes first, so later updates
