@@ -846,7 +846,7 @@ namespace GameStateManagement
 
                 //  update player 1 points
 
-                player1Points = (int)MathHelper.Clamp(player1Points, 0, 100000);
+                player1Points = MathHelper.Clamp(player1Points, 0, 100000);
                 // The displayed score steps one point per update toward the real score. After a
                 // 300 point drone hit the counter takes 300 updates to catch up, and a 50 point
                 // loss counts down the same way.

@@ -395,7 +395,7 @@ namespace GameStateManagement
             EnemyHelicopter.Scale = 1.0f;
 
             EnemyHelicopter.LoadContent(content, "EnemyHelicopter2");
-            EnemyHelicopter.Position = new Vector2(vp.Width + 500, (float)vp.TitleSafeArea.Top);
+            EnemyHelicopter.Position = new Vector2(vp.Width + 500, vp.TitleSafeArea.Top);
             EnemyHelicopter.Origin = new Vector2(EnemyHelicopter.mSpriteTexture.Width/4, EnemyHelicopter.mSpriteTexture.Height/2) ;
             // The enemy helicopter is removed once it passes 50 pixels left of the viewport.
             helicopterRespawnXPosition = (vp.X - 50);
@@ -1268,11 +1268,11 @@ namespace GameStateManagement
                 0.15f * turnSpeed);
 
             Vector2 centreOfViewPort = Vector2.Zero;
-            centreOfViewPort.X = (int)(ScreenManager.GraphicsDevice.Viewport.Width / 2);
-            centreOfViewPort.Y = (int)(ScreenManager.GraphicsDevice.Viewport.Height / 2);
+            centreOfViewPort.X = ScreenManager.GraphicsDevice.Viewport.Width / 2;
+            centreOfViewPort.Y = ScreenManager.GraphicsDevice.Viewport.Height / 2;
 
             float viewPortcenterDistance = Vector2.Distance(centreOfViewPort, position);
-            float minY = (float)Math.Min(centreOfViewPort.Y, centreOfViewPort.X);
+            float minY = Math.Min(centreOfViewPort.Y, centreOfViewPort.X);
 
             // Grows with the square of distance from screen centre; for an 800x600 viewport minY
             // is 300, so at 300 pixels out the turn rate is 0.3 times turnSpeed, at 600 pixels out

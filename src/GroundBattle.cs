@@ -871,7 +871,7 @@ namespace GameStateManagement
 
                     // Points are kept between 0 and 100000, so a hit taken at 0 points cannot go
                     // negative.
-                    player1Points = (int)MathHelper.Clamp(player1Points, 0, 100000);
+                    player1Points = MathHelper.Clamp(player1Points, 0, 100000);
 
                     // only for visual-effect. when points change, the
                     //increased or decreased amount is shown slowly on scoreboard

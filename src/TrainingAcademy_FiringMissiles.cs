@@ -472,17 +472,17 @@ namespace GameStateManagement
                     if (BackgroundDesertScene1.Position.X < -BackgroundDesertScene1.Size.Width)
                     {
                         // BackgroundDesertScene1 is off the left edge, move it just right of tile 3
-                        BackgroundDesertScene1.Position.X = (float)(BackgroundDesertScene3.Position.X + BackgroundDesertScene3.Size.Width);
+                        BackgroundDesertScene1.Position.X = BackgroundDesertScene3.Position.X + BackgroundDesertScene3.Size.Width;
                     }
                     if (BackgroundDesertScene2.Position.X < -BackgroundDesertScene2.Size.Width)
                     {
                         // BackgroundDesertScene2 is off the left edge, move it just right of tile 1
-                        BackgroundDesertScene2.Position.X = (float)(BackgroundDesertScene1.Position.X + BackgroundDesertScene1.Size.Width);
+                        BackgroundDesertScene2.Position.X = BackgroundDesertScene1.Position.X + BackgroundDesertScene1.Size.Width;
                     }
                     if (BackgroundDesertScene3.Position.X < -BackgroundDesertScene3.Size.Width)
                     {
                         // BackgroundDesertScene3 is off the left edge, move it just right of tile 2
-                        BackgroundDesertScene3.Position.X = (float)(BackgroundDesertScene2.Position.X + BackgroundDesertScene2.Size.Width);
+                        BackgroundDesertScene3.Position.X = BackgroundDesertScene2.Position.X + BackgroundDesertScene2.Size.Width;
                     }
                 }
 

@@ -395,7 +395,7 @@ namespace GameStateManagement
                         // agent where the stick points.
                         agentOneAngle = (float)Math.Atan2(-player1GamePadState.ThumbSticks.Left.Y, player1GamePadState.ThumbSticks.Left.X);
 
-                        ScrollSpeed = new Vector2((float)4.5, (float)4.5);
+                        ScrollSpeed = new Vector2(4.5f, 4.5f);
                         ScrollDirection = new Vector2((float)Math.Cos(moveAngle), (float)Math.Sin(moveAngle));
                         Agent_One.Position -= ScrollDirection * ScrollSpeed;
                         // Clamping keeps the agent's origin inside the title-safe area; the sprite

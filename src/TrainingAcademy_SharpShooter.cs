@@ -509,8 +509,8 @@ namespace GameStateManagement
                 if (Gamer.SignedInGamers[controllingPlayer] != null)
                     GamerThumbnail.Draw(spriteBatch);
                 spriteBatch.Draw(TraineeAdviceBackground.mSpriteTexture, traineeAdviceBgRectangle, Color.White);
-                spriteBatch.DrawString(spriteFont, TraineeAdvice1, new Vector2((float)vp.TitleSafeArea.Left, TraineeAdviceBackground.Position.Y + 5), Color.Yellow, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-                spriteBatch.DrawString(spriteFont, TraineeAdvice2, new Vector2((float)vp.TitleSafeArea.Left, TraineeAdviceBackground.Position.Y + 25), Color.Yellow, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+                spriteBatch.DrawString(spriteFont, TraineeAdvice1, new Vector2(vp.TitleSafeArea.Left, TraineeAdviceBackground.Position.Y + 5), Color.Yellow, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+                spriteBatch.DrawString(spriteFont, TraineeAdvice2, new Vector2(vp.TitleSafeArea.Left, TraineeAdviceBackground.Position.Y + 25), Color.Yellow, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
             }
 
             //Displays game complete sign

@@ -1035,7 +1035,7 @@ namespace GameStateManagement
                 if ((player1GamePadState.ThumbSticks.Left.Y != 0) || (player1GamePadState.ThumbSticks.Left.X != 0))
                 {
                     // To allow the agent to move forward only (opposite to the movement of Sprite)
-                    float motionDirection = (float)Math.Atan2((double)player1GamePadState.ThumbSticks.Left.Y, -(double)player1GamePadState.ThumbSticks.Left.X);
+                    float motionDirection = (float)Math.Atan2(player1GamePadState.ThumbSticks.Left.Y, -player1GamePadState.ThumbSticks.Left.X);
                     agentMoveDirection = new Vector2((float)Math.Cos(motionDirection), (float)Math.Sin(motionDirection));
 
                     //// Rotate the agent according to where his eyes are focused
@@ -1043,7 +1043,7 @@ namespace GameStateManagement
 
                     // This angle faces the left-stick direction in screen space (Y is negated), so
                     // the agent turns to where he walks.
-                    agentOneAngle = (float)Math.Atan2((double)-player1GamePadState.ThumbSticks.Left.Y, (double)player1GamePadState.ThumbSticks.Left.X);
+                    agentOneAngle = (float)Math.Atan2(-player1GamePadState.ThumbSticks.Left.Y, player1GamePadState.ThumbSticks.Left.X);
 
                     // Agent will stop only when he is going to collide with the sandbags or the other agent
                     positionVector = agentMoveSpeed * agentMoveDirection;
@@ -1078,8 +1078,8 @@ namespace GameStateManagement
                     //// Rotate the agent according to where his eyes are focused
                     float previousSpriteAngle = agentOneAngle;
 
-                    agentOneAngle = (float)Math.Atan2(-(double)player1GamePadState.ThumbSticks.Right.Y,
-                                            (double)player1GamePadState.ThumbSticks.Right.X);
+                    agentOneAngle = (float)Math.Atan2(-player1GamePadState.ThumbSticks.Right.Y,
+                                            player1GamePadState.ThumbSticks.Right.X);
 
                     // Aiming alone can be refused too, because the rotated outline may overlap the
                     // sandbags or the other agent at the agent's current spot.
@@ -1093,13 +1093,13 @@ namespace GameStateManagement
                 {
 
                     // To allow the agent to move forward only (opposite to the movement of Sprite)
-                    float motionDirection = (float)Math.Atan2((double)player2GamePadState.ThumbSticks.Left.Y, -(double)player2GamePadState.ThumbSticks.Left.X);
+                    float motionDirection = (float)Math.Atan2(player2GamePadState.ThumbSticks.Left.Y, -player2GamePadState.ThumbSticks.Left.X);
                     agentMoveDirection = new Vector2((float)Math.Cos(motionDirection), (float)Math.Sin(motionDirection));
 
                     //// Rotate the agent according to where his eyes are focused
                     float storePreviousAngle = agentTwoAngle;
 
-                    agentTwoAngle = (float)Math.Atan2((double)-player2GamePadState.ThumbSticks.Left.Y, (double)player2GamePadState.ThumbSticks.Left.X);
+                    agentTwoAngle = (float)Math.Atan2(-player2GamePadState.ThumbSticks.Left.Y, player2GamePadState.ThumbSticks.Left.X);
 
                     // Agent will stop only when he is going to collide with the sandbags or the other agent
                     positionVector = agentMoveSpeed * agentMoveDirection;
@@ -1133,8 +1133,8 @@ namespace GameStateManagement
                     //// Rotate the agent according to where his eyes are focused
                     float previousSpriteAngle = agentTwoAngle;
 
-                    agentTwoAngle = (float)Math.Atan2(-(double)player2GamePadState.ThumbSticks.Right.Y,
-                                            (double)player2GamePadState.ThumbSticks.Right.X);
+                    agentTwoAngle = (float)Math.Atan2(-player2GamePadState.ThumbSticks.Right.Y,
+                                            player2GamePadState.ThumbSticks.Right.X);
 
                     if (!goNoGoDecision(new Vector2(Agent_Two.Position.X + positionVector.X, Agent_Two.Position.Y + positionVector.Y), agentTwoAngle, false, gameTime))
                     {

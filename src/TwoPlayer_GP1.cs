@@ -391,7 +391,7 @@ namespace GameStateManagement
             EnemyHelicopter.Scale = 1.0f;
             EnemyHelicopter.LoadContent(content, "EnemyHelicopter2");
             EnemyHelicopter.Position =
-            new Vector2(vp.Width + (GROUNDDEFENCE_GAP), (float)(this.ScreenManager.GraphicsDevice.Viewport.TitleSafeArea.Top));
+            new Vector2(vp.Width + (GROUNDDEFENCE_GAP), this.ScreenManager.GraphicsDevice.Viewport.TitleSafeArea.Top);
             // The helicopter texture holds two rotor frames side by side, so a quarter of the
             // width is the centre of one frame.
             EnemyHelicopter.Origin = new Vector2(EnemyHelicopter.mSpriteTexture.Width / 4, EnemyHelicopter.mSpriteTexture.Height / 2);
@@ -1090,7 +1090,7 @@ namespace GameStateManagement
 
                 // Points are held between 0 and 100000 before the on-screen counter chases them,
                 // so penalties can never show a negative score.
-                player1Points = (int)MathHelper.Clamp(player1Points, 0, 100000);
+                player1Points = MathHelper.Clamp(player1Points, 0, 100000);
 
                 // The displayed score moves one point per frame toward the real score rather than
                 // jumping. A 300-point drone kill takes 300 frames to count up fully.
@@ -1740,7 +1740,7 @@ namespace GameStateManagement
                     singleBullet.tagged = false;
 
                     singleBullet.Fire(new Vector2(HelicopterGunship.Position.X + 85, HelicopterGunship.Position.Y + 15),
-                                    new Vector2((float)600, 0), new Vector2((float)1, (float)0));
+                                    new Vector2(600, 0), new Vector2(1, 0));
 
                     // Stops after one missile so a single press never launches more than one.
                     break;
@@ -1760,7 +1760,7 @@ namespace GameStateManagement
                     singleBullet.tagged = false;
 
                     singleBullet.Fire(new Vector2(HelicopterGunship2.Position.X + 85, HelicopterGunship2.Position.Y + 15),
-                                    new Vector2((float)600, 0), new Vector2((float)1, (float)0));
+                                    new Vector2(600, 0), new Vector2(1, 0));
 
                     break;
                 }

@@ -1118,7 +1118,7 @@ namespace GameStateManagement
                 // Points stay between 0 and 100000. The shown value steps by one per update toward
                 // the real score; a 300-point drone hit takes 300 updates, about 5 seconds at 60
                 // updates per second, to count up.
-                player1Points = (int)MathHelper.Clamp(player1Points, 0, 100000);
+                player1Points = MathHelper.Clamp(player1Points, 0, 100000);
                 player1PointsRunning = player1PointsRunning == player1Points ? player1PointsRunning :
                                         player1PointsRunning < player1Points ? player1PointsRunning + 1 :
                                         player1PointsRunning - 1;
