@@ -1336,8 +1336,8 @@ namespace GameStateManagement
             // Distance from the center is measured against the smaller half-dimension, so the edge
             // pull ramps up on the shorter axis. The pull grows with the square of that ratio; at
             // twice the half-height it is 0.3 * 4 = 1.2 times turnSpeed.
-            float wanderScaling = Math.Min(center.Y, center.X);
-            float scalingFactor = centroidDistance / wanderScaling;
+            float maxDistance = Math.Min(center.Y, center.X);
+            float scalingFactor = centroidDistance / maxDistance;
 
             float turnScaling = 0.3f * scalingFactor * scalingFactor * turnSpeed;
 

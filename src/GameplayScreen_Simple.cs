@@ -1272,14 +1272,14 @@ namespace GameStateManagement
             centreOfViewPort.Y = ScreenManager.GraphicsDevice.Viewport.Height / 2;
 
             float viewPortcenterDistance = Vector2.Distance(centreOfViewPort, position);
-            float minY = Math.Min(centreOfViewPort.Y, centreOfViewPort.X);
+            float maxDistance = Math.Min(centreOfViewPort.Y, centreOfViewPort.X);
 
-            // Grows with the square of distance from screen centre; for an 800x600 viewport minY
-            // is 300, so at 300 pixels out the turn rate is 0.3 times turnSpeed, at 600 pixels out
-            // 1.2 times.
-            float turnUpside = viewPortcenterDistance / minY;
+            // Grows with the square of distance from screen centre; for an 800x600 viewport
+            // maxDistance is 300, so at 300 pixels out the turn rate is 0.3 times turnSpeed, at 600
+            // pixels out 1.2 times.
+            float proportion = viewPortcenterDistance / maxDistance;
 
-            float RealturnUpside = 0.3f * (turnUpside * turnUpside) * turnSpeed;
+            float adjustedTurnSpeed = 0.3f * (proportion * proportion) * turnSpeed;
 
             // The second turn pulls the drone back toward the centre, overriding the wander more
             // strongly the farther it strays.
@@ -1287,7 +1287,7 @@ namespace GameStateManagement
                 position,
                 centreOfViewPort,
                 orientation,
-                RealturnUpside);
+                adjustedTurnSpeed);
         }
 
 #endregion

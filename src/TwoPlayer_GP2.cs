@@ -1891,7 +1891,7 @@ namespace GameStateManagement
 
             Vector2 target = Vector2.Zero;
             // try and go back to the center of the screen
-            float vectorToCenter;
+            float distance;
             float offscreenDistance;
             float distanceModifier;
             float edgeAttraction;
@@ -1900,14 +1900,14 @@ namespace GameStateManagement
             target.Y = this.ScreenManager.GraphicsDevice.Viewport.Height / 2;
 
             // how far are we from that spot
-            vectorToCenter = Vector2.Distance(target, position);
+            distance = Vector2.Distance(target, position);
             //how far off the screen should we wander?
             offscreenDistance = Math.Min(target.Y, target.X);
             // The pull back toward the centre grows with the square of the distance, measured in
             // half-screen units. For example, on a 1280 by 720 screen the half-screen unit is 360;
             // at 720 pixels from the centre the factor is 2, and with turn speed 0.1 the pull is
             // 0.3 × 4 × 0.1 = 0.12 radians per update.
-            distanceModifier = vectorToCenter / offscreenDistance;
+            distanceModifier = distance / offscreenDistance;
 
             edgeAttraction = 0.3f * distanceModifier * distanceModifier * turnSpeed;
 
