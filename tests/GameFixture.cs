@@ -145,6 +145,16 @@ namespace GameStateManagement.Tests
         }
 
         /// <summary>
+        /// From the main menu's first page, A on page 2 opens the training sheet.
+        /// </summary>
+        public void OpenTrainingSheet()
+        {
+            NextPage(1);
+            Press(PlayerIndex.One, Buttons.A);
+            StepUntil(() => ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
+        }
+
+        /// <summary>
         /// A field of an object, private ones too, or a dotted path through fields
         /// ("Agent_One.Position.X"); for code on the game's thread.
         /// </summary>

@@ -78,9 +78,7 @@ namespace GameStateManagement.Tests
                 foreach ((ScreenManager.TraineePhase passed, Type next) in assignments)
                 {
                     game.StartAtMainMenu();
-                    game.NextPage(1);
-                    game.Press(PlayerIndex.One, Buttons.A);
-                    game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
+                    game.OpenTrainingSheet();
                     game.Run(() =>
                     {
                         Gamer.SignedInGamers.SignIn(PlayerIndex.One);

@@ -279,9 +279,7 @@ namespace GameStateManagement.Tests
             game.StartAtMainMenu();
             try
             {
-                game.NextPage(1);
-                game.Press(PlayerIndex.One, Buttons.A);
-                game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
+                game.OpenTrainingSheet();
 
                 // Y from a player not signed in opens the sign-in for that pad only.
                 game.Hold(PlayerIndex.Two, Buttons.Y, Vector2.Zero, 6);
@@ -323,9 +321,7 @@ namespace GameStateManagement.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                game.NextPage(1);
-                game.Press(PlayerIndex.One, Buttons.A);
-                game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
+                game.OpenTrainingSheet();
                 // The four assignments before the drive passed.
                 game.Run(() =>
                 {
@@ -376,9 +372,7 @@ namespace GameStateManagement.Tests
             game.StartAtMainMenu();
             try
             {
-                game.NextPage(1);
-                game.Press(PlayerIndex.One, Buttons.A);
-                game.StepUntil(() => game.ScreenManager.GetScreens().Last() is TrainingAcademy, 60);
+                game.OpenTrainingSheet();
                 game.Run(() => Gamer.SignedInGamers.SignIn(PlayerIndex.One));
 
                 // Resume.
