@@ -192,17 +192,17 @@ namespace GameStateManagement
 
                 // Determine the active level based on the user's arrow movements
                 if (newKeyBoardState.IsKeyDown(Keys.Up) && previousKeyboardState.IsKeyUp(Keys.Up) ||
-                   (player1GamePadState.IsButtonDown(Buttons.DPadUp) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadUp)))
+                   (player1GamePadState.IsButtonDown(Buttons.DPadDown) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadDown)))
                 {
-                    // Levels stay within 1 (easy) to 3 (hard). Up raises the level, which moves
-                    // the highlight further down the menu.
+                    // Levels stay within 1 (easy) to 3 (hard). Keys.Up and d-pad down raise the
+                    // level, which moves the highlight further down the menu.
                     if (!currentLevel.Equals(3))
                     {
                         currentLevel += 1;
                     }
                 }
                 else if (newKeyBoardState.IsKeyDown(Keys.Down) && previousKeyboardState.IsKeyUp(Keys.Down) ||
-                        (player1GamePadState.IsButtonDown(Buttons.DPadDown) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadDown)))
+                        (player1GamePadState.IsButtonDown(Buttons.DPadUp) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadUp)))
                 {
                     if (!currentLevel.Equals(1))
                     {

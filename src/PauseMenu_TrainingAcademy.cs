@@ -162,15 +162,16 @@ namespace GameStateManagement
 
                 if (elapsedSeconds - entryTime > holdMe)
                     timeToMoveOn = true;
-                // Edge-triggered, so holding a key moves only one step. Up raises the level and
-                // Down lowers it, each stopping at the ends of the range.
-                if ((newKeyBoardState.IsKeyDown(Keys.Up) && previousKeyboardState.IsKeyUp(Keys.Up)) || (player1GamePadState.IsButtonDown(Buttons.DPadUp) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadUp)))
+                // Edge-triggered, so holding a key moves only one step. Keys.Up and d-pad down
+                // raise the level (the next row down), Keys.Down and d-pad up lower it, each
+                // stopping at the ends of the range.
+                if ((newKeyBoardState.IsKeyDown(Keys.Up) && previousKeyboardState.IsKeyUp(Keys.Up)) || (player1GamePadState.IsButtonDown(Buttons.DPadDown) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadDown)))
                 {
                     if (!currentLevel.Equals(3))
                         currentLevel++;
                 }
                 else
-                    if ((newKeyBoardState.IsKeyDown(Keys.Down) && previousKeyboardState.IsKeyUp(Keys.Down)) || (player1GamePadState.IsButtonDown(Buttons.DPadDown) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadDown)))
+                    if ((newKeyBoardState.IsKeyDown(Keys.Down) && previousKeyboardState.IsKeyUp(Keys.Down)) || (player1GamePadState.IsButtonDown(Buttons.DPadUp) && player1PreviousGamePadState.IsButtonUp(Buttons.DPadUp)))
                     {
                         if (!currentLevel.Equals(1))
                             currentLevel--;

@@ -381,19 +381,19 @@ namespace GameStateManagement.Tests
                 game.StepUntil(() => !game.ScreenManager.GetScreens().Contains(pause), 60);
                 Assert.IsType<TrainingAcademy_FiringMissiles>(game.Top);
 
-                // Abort the assignment: d-pad up selects the second row.
+                // Abort the assignment: d-pad down selects the second row.
                 game.Press(PlayerIndex.One, Buttons.Start);
                 pause = Assert.IsType<PauseMenu_TrainingAcademy>(game.Top);
                 game.StepUntil(() => Field<bool>(pause, "timeToMoveOn"), 200);
-                game.Press(PlayerIndex.One, Buttons.DPadUp);
+                game.Press(PlayerIndex.One, Buttons.DPadDown);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Length == 1 && game.ScreenManager.GetScreens()[0] is TrainingAcademy, 120);
 
                 // Mission control: the third row.
                 pause = StartAssignmentAndPause();
-                game.Press(PlayerIndex.One, Buttons.DPadUp);
-                game.Press(PlayerIndex.One, Buttons.DPadUp);
+                game.Press(PlayerIndex.One, Buttons.DPadDown);
+                game.Press(PlayerIndex.One, Buttons.DPadDown);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Length == 1 && game.ScreenManager.GetScreens()[0] is MainMenu, 120);
@@ -428,6 +428,9 @@ namespace GameStateManagement.Tests
 
                 MissionLevel level = (MissionLevel)game.Top;
                 game.StepUntil(() => Field<bool>(level, "timeToMoveOn"), 200);
+                // The highlight starts on the middle row; d-pad up moves it to the top one.
+                game.Press(PlayerIndex.One, Buttons.DPadUp);
+                Assert.Equal(1, game.Read<int>(level, "currentLevel"));
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.StepUntil(() => game.ScreenManager.GetScreens().Last() is MissionObjectiveScreen_GP1, 60);
             }
