@@ -239,11 +239,11 @@ namespace GameStateManagement
 
         /// <summary>
         /// Event handler for when the user cancels the "are you sure
-        /// you want to exit" message box.
+        /// you want to exit" message box, or accepts the load error box.
         /// </summary>
         void ConfirmMessageBoxCancelled(object sender, EventArgs e)
         {
-            ScreenManager.RemoveScreen(confirmQuitMessageBox);
+            ScreenManager.RemoveScreen((GameScreen)sender);
         }
 
         /// <summary>
@@ -630,6 +630,7 @@ namespace GameStateManagement
                                 catch (Exception)
                                 {
                                     leaderHasEnrolled = false;
+                                    GameLoadRequested = false;
                                     AudioManager.PlaySound(ScreenManager, "Error");
                                     MessageBoxScreen gameResumeError = new MessageBoxScreen("Failed to load saved game and/or player profile! Please try again.",
                                         Color.White, 1);

@@ -314,6 +314,34 @@ namespace GameStateManagement.Tests
         }
 
         [Fact]
+        public void AProfileThatFailsToLoadOnPage3ShowsTheErrorAndTheNextEnrolmentPicksADeviceAgain()
+        {
+            game.StartAtMainMenu();
+            try
+            {
+                game.Run(() =>
+                {
+                    Gamer.SignedInGamers.SignIn(PlayerIndex.One);
+                    StorageDevice device = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null));
+                    using (StorageContainer container = device.OpenContainer("Kapture"))
+                        File.WriteAllText(Path.Combine(container.Path, Gamer.SignedInGamers[PlayerIndex.One].Gamertag + "_Profile.sav"), "not a profile");
+                });
+                EnrolPlayerOne(true);
+                game.StepUntil(() => game.ScreenManager.GetScreens().Last() is MessageBoxScreen);
+                StorageDevice first = game.Read<StorageDevice>(game.ScreenManager, "StorageDisk");
+
+                // A on the error box closes it and, held on, enrols again: the device selector
+                // is shown anew.
+                game.Press(PlayerIndex.One, Buttons.A);
+                game.StepUntil(() => game.ScreenManager.StorageDisk != first, 60);
+            }
+            finally
+            {
+                CleanUp();
+            }
+        }
+
+        [Fact]
         public void PauseMenuInAMissionResumesShowsMedalsProfileBragAndMedalGuideAbortsAndQuits()
         {
             game.StartAtMainMenu();
