@@ -332,7 +332,7 @@ namespace GameStateManagement.Tests
 
                 // A on the error box closes it and, held on, enrols again: the device selector
                 // is shown anew.
-                game.Press(PlayerIndex.One, Buttons.A);
+                game.Hold(PlayerIndex.One, Buttons.A, Vector2.Zero, 10);
                 game.StepUntil(() => game.ScreenManager.StorageDisk != first, 60);
             }
             finally
