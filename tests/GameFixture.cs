@@ -217,7 +217,9 @@ namespace GameStateManagement.Tests
         }
 
         /// <summary>
-        /// Runs whole frames (update and draw) of the game.
+        /// Runs whole frames (update and draw) of the game, one update each: the time the last
+        /// frame took is dropped first, so on a slow machine the fixed time step does not run a
+        /// second update under a one-frame press.
         /// </summary>
         public void Step(int frames)
         {
@@ -226,6 +228,7 @@ namespace GameStateManagement.Tests
                 for (int i = 0; i < frames; i++)
                 {
                     SdlRunLoop.Invoke(PlatformField.GetValue(Game), null);
+                    Game.ResetElapsedTime();
                     Game.RunOneFrame();
                 }
             });
